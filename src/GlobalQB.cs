@@ -7,7 +7,6 @@
     using System.Xml;
     using IdeaBlade.Persistence;
     using EntityServices.DTO;
-    using EntityServices.Interfaces;
     using EntityServices.Services;
     using EntityServices.ViewModels;
     using QBCls;

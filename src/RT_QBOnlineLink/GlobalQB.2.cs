@@ -5,35 +5,17 @@ using System.Text;
 using RT2_5.Models;
 using IdeaBlade.Persistence;
 using EntityServices.Services;
-using EntityServices.Filters;
-using EntityServices.Interfaces;
 using EntityServices.DTO;
 using RT2_5.Models.Interfaces;
 using System.Windows.Forms;
-using RT_CoreUI.Common;
 using EntityServices.Utilities;
 using EntityServices.ViewModels;
 using EntityServices;
-using RT2_5.Models.QbXml;
-using RT2_5.Models.QBOmni;
-using IdeaBlade.Rdb;
 using RT2_5.Models.RpcClasses;
 using RT2_5.Models.Unmapped.QbXml;
 using System.Xml;
-using EntityServices.Dto.CloudFunctions;
-using EntityServices.Exceptions;
-using EntityServices.Filters.CloudFunction;
-using EntityServices.ProcessAdornments.CloudFunctions;
-using RT2_5.Models.Enums;
-using DevExpress.XtraEditors.TextEditController;
 using RT2_5.Models.Unmapped;
-using EntityServices.AlternateVendorRequestsForm;
-using EntityServices.CallBacks;
-using EntityServices.CallBacks.ConnectAndAuthorize;
-using EntityServices.Dto;
-using RT2_5.Models.RpcClasses.ItemExport;
 using QBCls;
-using RT_QBOnlineLink.ToLL;
 
 namespace RT_QBOnlineLink
 {

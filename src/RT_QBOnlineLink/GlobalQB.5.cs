@@ -11,7 +11,6 @@ using RT2_5.Models.Unmapped;
 using RT2_5.Models.Interfaces;
 using RT2_5.Models.RpcClasses;
 using RT2_5.Models.Unmapped.QbXml;
-using RT2_5.Models.Unmapped.QbXml.Classes;
 using EntityServices.DTO;
 using EntityServices.ViewModels;
 using EntityServices.Services;

@@ -1,7 +1,5 @@
-using DevExpress.XtraSplashScreen;
 using EntityServices.DTO;
 using EntityServices.Services;
-using EntityServices.StoredProcedures;
 using EntityServices.Utilities;
 using IdeaBlade.Persistence;
 using IdeaBlade.Persistence.Rdb;
@@ -11,9 +9,7 @@ using QBCls;
 using QBCls.Models;
 using RT2_5.Models;
 using RT2_5.Models.Interfaces;
-using RT2_5.Models.Interfaces.Entity.Persistence;
 using RT2_5.Models.Unmapped;
-using RT_QBOnlineLink.Models;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -23,7 +19,7 @@ using System.Security.Cryptography;
 using EntityServices.Models;
 using EntityServices.ViewModels;
 using DevExpress.XtraEditors;
-using RT2_5.Models.Configuration;
+using Customer = RT2_5.Models.Customer;
 
 namespace RT_QBOnlineLink
 {

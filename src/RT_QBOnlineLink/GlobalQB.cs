@@ -11,16 +11,15 @@ using IdeaBlade.Persistence;
 using IdeaBlade.Persistence.Rdb;
 using System.Collections.Specialized;
 using EntityServices.DTO;
-using IdeaBlade.Util;
 using RT2_5.Models;
 using System.Xml;
 using System.Linq;
 using System.Security.Cryptography;
 using RT2_5.Models.Extensions;
-using RT2_5.Models.Enums;
 using System.Windows.Forms;
 using QBCls;
 using RT_QBOnlineLink.ViewModels;
+using Customer = QBCls.Models.Customer;
 
 namespace RT_QBOnlineLink
 {
@@ -96,7 +95,7 @@ namespace RT_QBOnlineLink
                 string encoded = string.Format("{0} {1}", "Basic", base64);
 
                 string content = string.Format("grant_type=refresh_token&refresh_token={0}", QBCredential.RefreshToken);
-                var request = (HttpWebRequest)WebRequest.Create("https://oauth.platform.intuit.com/oauth2/v1/tokens/bearer");
+                var request = (HttpWebRequest)WebRequest.Create(Properties.Settings.Default.QboTokenUrl);
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.Accept = "application/json";

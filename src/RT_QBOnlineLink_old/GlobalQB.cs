@@ -10,6 +10,7 @@ using QBCls;
 using QBCls.Models;
 using RT_QBOnlineLink.ViewModels;
 using RT2_5.Models;
+using Customer = RT2_5.Models.Customer;
 
 namespace RT_QBOnlineLink
 {

@@ -4,22 +4,15 @@ using System.Collections.Specialized;
 using System.Linq;
 using EntityServices.DTO;
 using EntityServices.Services;
-using EntityServices.Services.BusinessServices;
 using EntityServices.Utilities;
 using EntityServices.ViewModels;
 using IdeaBlade.Persistence;
 using IdeaBlade.Persistence.Rdb;
 using Newtonsoft.Json;
 using RT2_5.Models;
-using RT2_5.Models.Enums;
-using RT2_5.Models.QBCls.QB_Receiving;
-using RT2_5.Models.QBCls.QB_Receiving.Sales;
 using RT2_5.Models.Utilities;
 using QBCls;
-using RT2_5.Models.QBCls.QB_Vendor;
-using RT2_5.Models.QBCls;
 using RT2_5.Models.RpcClasses;
-using RT2_5.Models.RpcClasses.JobCostRpc;
 using RT2_5.Models.Unmapped.QbXml;
 using EntityState = IdeaBlade.Persistence.EntityState;
 using QB_VendorMaster = RT2_5.Models.QB_VendorMaster;
@@ -294,6 +287,7 @@ namespace RT_QBOnlineLink
 
                 if (foundVendor != null)
                 {
+                    CusID = foundVendor.Id;
                     int.TryParse(CusID, out var qbIdInt);
                     var newVendor = QB_VendorMaster.Create(GlobalPM.Instance.PersistenceManager, QBCredential.CompanyCode, qbIdInt, LoggingService.Instance, GlobalPM.Instance.LoggingLevel);
                     newVendor.DisplayName = StringTools.RemoveSpecialCharacters(Vendor, "Vendor");

@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
 using DevExpress.Utils.Layout;
-using IdeaBlade.CoreUi.ExceptionCore;
 using RT2_5.Models;
 using RT_QBOnlineLink.Enums;
 

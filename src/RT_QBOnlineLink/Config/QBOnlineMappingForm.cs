@@ -5,7 +5,6 @@ using DevExpress.XtraEditors;
 using EntityServices.Services;
 using IdeaBlade.Persistence;
 using RT2_5.Models;
-using IdeaBlade.Util;
 using System.Collections.Generic;
 using EntityServices.DTO;
 

@@ -10,7 +10,6 @@ using QBCls;
 using IdeaBlade.Persistence.Rdb;
 using System.Windows.Forms;
 using IdeaBlade.Persistence;
-using IdeaBlade.Util;
 using EntityServices.Services;
 using EntityServices.ViewModels;
 

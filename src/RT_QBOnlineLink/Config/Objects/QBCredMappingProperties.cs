@@ -3,8 +3,6 @@ using System.Linq;
 using RT_QBOnlineLink.Config.Forms;
 using EntityServices.Models;
 using QBCls;
-using QBCls.DataConnectors;
-using RT_CoreUi.Controls.QueryBuilder.Entities;
 using RT2_5.Models;
 
 namespace RT_QBOnlineLink.Config
