@@ -114,26 +114,7 @@ namespace RT_QBOnlineLink
                             {
                                 ctr++;
 
-                                if ((dr.ArPayments ?? 0) > 0) //there are payments
-                                {
-                                    SyncPayment(dr);
-                                    aPCount++;
-                                }
-                                else if ((dr.ArPayments ?? 0) < 0)
-                                {
-                                    SyncARPayment_Void(dr);
-                                    aPVCount++;
-                                }
-                                else if ((dr.TransactionType.Equals("Return")) || (dr.TransactionType.Equals("Exchange") && ((dr.TransactionTotal ?? 0) < 0)) || ((dr.ArCharges ?? 0) < 0)) //credits
-                                {
-                                    SyncARCM(dr);
-                                    arCMCount++;
-                                }
-                                else
-                                {
-                                    SyncARInvoice(dr); //invoice
-                                    arInCount++;
-                                }
+                                SyncArRecord(dr, ref aPCount, ref aPVCount, ref arInCount, ref arCMCount);
                             }
 
                             if (QBCredential.RowState == DataRowState.Modified)
@@ -158,6 +139,30 @@ namespace RT_QBOnlineLink
 
             LoggingService.Instance.LogTrace("SyncAR", Msg, GlobalPM.Instance.LoggingLevel);
 
+        }
+
+        internal void SyncArRecord(viewQuickBooksCustomerArViewModel dr, ref int aPCount, ref int aPVCount, ref int arInCount, ref int arCMCount)
+        {
+            if ((dr.ArPayments ?? 0) > 0) //there are payments
+            {
+                SyncPayment(dr);
+                aPCount++;
+            }
+            else if ((dr.ArPayments ?? 0) < 0)
+            {
+                SyncARPayment_Void(dr);
+                aPVCount++;
+            }
+            else if ((dr.TransactionType.Equals("Return")) || (dr.TransactionType.Equals("Exchange") && ((dr.TransactionTotal ?? 0) < 0)) || ((dr.ArCharges ?? 0) < 0)) //credits
+            {
+                SyncARCM(dr);
+                arCMCount++;
+            }
+            else
+            {
+                SyncARInvoice(dr); //invoice
+                arInCount++;
+            }
         }
 
         private String SyncPayment(viewQuickBooksCustomerArViewModel dr)

@@ -234,8 +234,40 @@ namespace RT_QBOnlineLink.HistoryForms
 
             try
             {
+                _count_alreadySynced = _count_success = _count_SyncError = 0;
+                int aPCount = 0, aPVCount = 0, arInCount = 0, arCMCount = 0;
+                var pushed = new List<viewQuickBooksCustomerArViewModel>();
+                qb.GetCustomer();
+                foreach (var record in records)
+                {
+                    if (record.IsSynced && !_updateAlreadySynced)
+                    {
+                        _count_alreadySynced++;
+                    }
+                    else
+                    {
+                        qb.SyncArRecord(record, ref aPCount, ref aPVCount, ref arInCount, ref arCMCount);
+                        pushed.Add(record);
+                    }
+
+                    if (!updateVM)
+                        bgwSyncItems.ReportProgress(0, $"{_count_alreadySynced + pushed.Count} of {records.Count}");
+                }
+
+                GetSyncStatus();
+                _count_success = pushed.Count(r => r.IsSynced);
+                _count_SyncError = pushed.Count - _count_success;
+                if (updateVM)
+                    gvArData.RefreshData();
+
                 string syncResult = "Sync Results: " +
-                    $"{Environment.NewLine}Count Total: {records.Count}";
+                    $"{Environment.NewLine}Count Total: {records.Count}" +
+                    $"{Environment.NewLine}Already Synced: {_count_alreadySynced}" +
+                    $"{Environment.NewLine}Synced: {_count_success}" +
+                    $"{Environment.NewLine}Errors: {_count_SyncError}";
+
+                if (showMessages)
+                    XtraMessageBox.Show(syncResult);
 
                 return syncResult;
             }
