@@ -1,0 +1,8 @@
+namespace EntityServices.Enums
+{
+    public enum CheckUpdateResultEnum
+    {
+        Success,
+        Failed
+    }
+}

@@ -1,0 +1,8 @@
+using RT2_5.Models;
+
+namespace EntityServices.Services
+{
+    public class EmployeeService : BaseEntityService<Employee>
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using RT2_5.Models;
+
+namespace EntityServices.ViewModels
+{
+    public class QB_SyncHistoryViewModel : BaseViewModel
+    {
+        public QB_SyncHistoryViewModel(QB_SyncHistory entity)
+        {
+            TxnID = entity.TxnID;
+        }
+
+        public string TxnID { get; set; }
+
+        // The QuickBooks transaction id as a number (the same stored value as TxnID).
+        public int? QuickBooksId
+        {
+            get => int.TryParse(TxnID, out var id) ? id : (int?)null;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace QBCls.Models
+{
+    public class EmailAddress
+    {
+        public string Address { get; set; }
+    }
+}

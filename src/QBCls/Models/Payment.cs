@@ -1,0 +1,17 @@
+namespace QBCls.Models
+{
+    public class Payment
+    {
+        public string Id { get; set; }
+        public string SyncToken { get; set; }
+        public string DocNumber { get; set; }
+        public string TxnDate { get; set; }
+        public string DueDate { get; set; }
+        public string TotalAmt { get; set; }
+        public string Balance { get; set; }
+        public ReferenceType CustomerRef { get; set; }
+        public string CustomerID { get; set; }
+        public string Memo { get; set; }
+        public ModificationMetaData MetaData { get; set; }
+    }
+}

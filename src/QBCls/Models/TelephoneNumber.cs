@@ -1,0 +1,7 @@
+namespace QBCls.Models
+{
+    public class TelephoneNumber
+    {
+        public string FreeFormNumber { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+namespace RT2_5.Models.Unmapped
+{
+    // Who and where the program runs, attached to every logged exception.
+    public class ExCoreInfo
+    {
+        public CompanyInfo Company { get; set; }
+
+        public InvGroup InvGroup { get; set; }
+
+        public Workstation Workstation { get; set; }
+
+        public Employee Employee { get; set; }
+
+        public string LoggingLevel { get; set; }
+
+        public string ClickUpApiKey { get; set; }
+
+        public string ClickUpListHO_Ex_List_Id { get; set; }
+
+        public string ProgramName { get; set; }
+
+        public string CostFormatString { get; set; }
+
+        public string ProductVersion { get; set; }
+    }
+}
