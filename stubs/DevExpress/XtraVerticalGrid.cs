@@ -51,6 +51,10 @@ namespace DevExpress.XtraVerticalGrid
 
         public event CellValueChangedEventHandler CellValueChanged;
 
+        // The docked PropertyGrid follows this control's size; scaling its parts too (form auto-scaling) leaves
+        // Mono's PropertyGrid wider inside than it is shown.
+        protected override bool ScaleChildren => false;
+
         internal event EventHandler FocusedRowChanged;
 
         public PGridOptionsBehavior OptionsBehavior { get; } = new PGridOptionsBehavior();

@@ -114,6 +114,11 @@ namespace QboServer
                 e["Balance"] = 0m;
             }
             Prepare(name, e, null, body["TotalAmt"] == null);
+            int lineId = 1;
+            foreach (JObject line in Lines(e))
+            {
+                line["Id"] = (lineId++).ToString(CultureInfo.InvariantCulture);
+            }
             if (name == "Invoice")
             {
                 e["Balance"] = Dec(e["TotalAmt"]);
