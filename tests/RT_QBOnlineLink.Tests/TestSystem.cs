@@ -61,8 +61,8 @@ namespace RT_QBOnlineLink.Tests
             if (credentialSql != null)
                 Sql("UPDATE qbcredential SET " + credentialSql);
 
-            Settings.Default.QboBaseUrl = Server.BaseUrl;
-            Settings.Default.QboTokenUrl = Server.TokenUrl;
+            Settings.Default["QboBaseUrl"] = Server.BaseUrl;
+            Settings.Default["QboTokenUrl"] = Server.TokenUrl;
             Settings.Default.RunQbSync = false;
             Settings.Default.LogMemoryEnabled = false;
 

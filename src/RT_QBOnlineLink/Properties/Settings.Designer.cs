@@ -145,27 +145,21 @@ namespace RT_QBOnlineLink.Properties {
             }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://quickbooks.api.intuit.com")]
         public string QboBaseUrl {
             get {
                 return ((string)(this["QboBaseUrl"]));
             }
-            set {
-                this["QboBaseUrl"] = value;
-            }
         }
         
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("https://oauth.platform.intuit.com/oauth2/v1/tokens/bearer")]
         public string QboTokenUrl {
             get {
                 return ((string)(this["QboTokenUrl"]));
-            }
-            set {
-                this["QboTokenUrl"] = value;
             }
         }
     }
