@@ -244,7 +244,7 @@ namespace RT_QBOnlineLink
                         }
 
                         //Check if the update date on QB is greater than Last Sync Date so we can update that on the QB Credential
-                        if (QBCredential.LastUnpaidInvoiceTime < queryData.MetaData.LastUpdatedTime)
+                        if ((QBCredential.LastUnpaidInvoiceTime ?? DateTime.MinValue) < queryData.MetaData.LastUpdatedTime)
                         {
                             QBCredential.LastUnpaidInvoiceTime = queryData.MetaData.LastUpdatedTime;
                             if (!listSaveTimeSheets.Contains(QBCredential))

@@ -62,8 +62,6 @@ namespace RT_QBOnlineLink
                                     qbCustomerList.Add(qbCusVM);
                                 }
                             }
-
-                            GlobalPM.Instance.PersistenceManager.RemoveEntities(_qbCustomers);
                         }
                         
                         results += $"{Environment.NewLine}Retrieved {qbCustomerList?.Count ?? 0} QB Customers.";
@@ -434,6 +432,7 @@ namespace RT_QBOnlineLink
                         }
 
                         GlobalPM.Instance.PersistenceManager.RemoveEntities(rtCustomers);
+                        GlobalPM.Instance.PersistenceManager.RemoveEntities(_qbCustomers);
 
                             LoggingService.Instance.LogTrace("PullPayments", results, GlobalPM.Instance.LoggingLevel);
                     }
