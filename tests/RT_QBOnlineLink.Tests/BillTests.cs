@@ -51,6 +51,7 @@ namespace RT_QBOnlineLink.Tests
                 Assert.Equal("INV-1B", (string)modified["DocNumber"]);
                 Assert.Equal("INV-1B", (string)modified["PrivateNote"]);
                 Assert.NotEqual((string)bill1["SyncToken"], (string)modified["SyncToken"]);
+                Assert.Equal(modified["Id"].ToString(), TestSystem.Scalar("SELECT txnid FROM qb_synchistory WHERE type = 'Bill Update'"));
             }
         }
     }

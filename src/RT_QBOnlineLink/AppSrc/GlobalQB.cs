@@ -137,6 +137,11 @@ namespace RT_QBOnlineLink
                     MsgStr += Environment.NewLine + "Update Bill '" + dr.ReceivingNum + "' Failed. No SyncItem To Resync";
                     LoggingService.Instance.LogTrace("Bill Modify Sync", "No SyncItem To Resync", GlobalPM.Instance.LoggingLevel);
                 }
+
+                if (entsToSave.Count > 0)
+                {
+                    GlobalPM.Instance.PersistenceManager.SaveChanges(entsToSave);
+                }
             }
             catch (Exception ex)
             {
@@ -247,6 +252,11 @@ namespace RT_QBOnlineLink
                 else
                 {
                     LoggingService.Instance.LogTrace("VendorCredit Modify Sync", "No SyncItem To Resync", GlobalPM.Instance.LoggingLevel);
+                }
+
+                if (entsToSave.Count > 0)
+                {
+                    GlobalPM.Instance.PersistenceManager.SaveChanges(entsToSave);
                 }
             }
             catch (Exception ex)
