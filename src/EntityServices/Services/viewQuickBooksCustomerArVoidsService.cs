@@ -5,17 +5,12 @@ using RT2_5.Models.Interfaces;
 
 namespace EntityServices.Services
 {
-    public class viewQuickBooksCustomerArVoidsService : BaseEntityService<viewQuickBooksCustomerArVoids>
+    public class viewQuickBooksCustomerArVoidsService : viewQuickBooksCustomerArServiceBase<viewQuickBooksCustomerArVoids>
     {
-        // AR records in time order (EndDate, then key).
         public EntityList<viewQuickBooksCustomerArVoids> SearchBy(PersistenceManager pm, viewQuickBooksCustomerArVoidsSearchDTO dto,
             ILoggingService logger, QueryStrategy qs, string loggingLevel)
         {
-            const string dateColumn = nameof(viewQuickBooksCustomerArVoids.EndDate);
-            var query = NewQuery(dto);
-            AddDateRange(query, dateColumn, dto.DateRangeStart, dto.DateRangeEnd);
-            query.AddOrderBy(Column(dateColumn));
-            return ToEntityList(pm, logger, query, qs, loggingLevel);
+            return SearchByEndDate(pm, dto, dto.DateRangeStart, dto.DateRangeEnd, logger, qs, loggingLevel);
         }
     }
 }

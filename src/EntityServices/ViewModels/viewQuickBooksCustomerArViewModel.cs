@@ -1,5 +1,4 @@
 using System;
-using IdeaBlade.Persistence;
 using RT2_5.Models;
 
 namespace EntityServices.ViewModels
@@ -7,17 +6,7 @@ namespace EntityServices.ViewModels
     // An AR record of any of the three AR views (sales, sales orders, payment voids).
     public class viewQuickBooksCustomerArViewModel : BaseViewModel
     {
-        public viewQuickBooksCustomerArViewModel(viewQuickBooksCustomerAr entity)
-        {
-            CopyFrom(entity);
-        }
-
-        public viewQuickBooksCustomerArViewModel(viewQuickBooksCustomerArSalesOrder entity)
-        {
-            CopyFrom(entity);
-        }
-
-        public viewQuickBooksCustomerArViewModel(viewQuickBooksCustomerArVoids entity)
+        public viewQuickBooksCustomerArViewModel(viewQuickBooksCustomerArBase entity)
         {
             CopyFrom(entity);
         }
@@ -59,7 +48,7 @@ namespace EntityServices.ViewModels
         }
 
         // The three views have the same columns: copy each one to the property of the same name.
-        private void CopyFrom(Entity entity)
+        private void CopyFrom(viewQuickBooksCustomerArBase entity)
         {
             var entityType = entity.GetType();
             foreach (var property in typeof(viewQuickBooksCustomerArViewModel).GetProperties())

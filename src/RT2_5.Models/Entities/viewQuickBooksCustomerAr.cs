@@ -1,37 +1,7 @@
-using System;
-using System.ComponentModel.DataAnnotations;
-using System.ComponentModel.DataAnnotations.Schema;
-using IdeaBlade.Persistence;
-
 namespace RT2_5.Models
 {
     // AR charges and payments taken on RT sales, to post to QuickBooks.
-    public class viewQuickBooksCustomerAr : Entity
+    public class viewQuickBooksCustomerAr : viewQuickBooksCustomerArBase
     {
-        [Key, DatabaseGenerated(DatabaseGeneratedOption.Identity)]
-        public long Id { get; set; }
-
-        public long CompanyCode { get; set; }
-        public string TransactionNumber { get; set; }
-        public string TransactionType { get; set; }
-        public string StoreName { get; set; }
-        public long CustomerCode { get; set; }
-        public string CustomerId { get; set; }
-        public string CustomerFullName { get; set; }
-        public string CustomerFirstName { get; set; }
-        public string CustomerLastName { get; set; }
-        public string CustomerCompany { get; set; }
-        public string CustomerEmail { get; set; }
-        public string CustomerPhone { get; set; }
-        public string CustomerAddress1 { get; set; }
-        public string CustomerAddress2 { get; set; }
-        public string CustomerCity { get; set; }
-        public string CustomerState { get; set; }
-        public string CustomerZip { get; set; }
-        public DateTime? EndDate { get; set; }
-        public decimal? ArCharges { get; set; }
-        public decimal? ArPayments { get; set; }
-        public decimal? TransactionTotal { get; set; }
-        public string ArInvoiceBlob { get; set; }
     }
 }
