@@ -135,7 +135,7 @@ namespace RT_QBOnlineLink.Tests
                 using (var form = new QB_ArListForm())
                 {
                     form.Show();
-                    Invoke(form, "btnApplyFilters_Click");
+                    TestSystem.Click(form, "btnApplyFilters_Click");
                     var grid = form.Controls.Find("gcArData", true)[0].Controls.OfType<DataGridView>().Single();
                     var rows = grid.Rows.Cast<DataGridViewRow>().Select(r => (EntityServices.ViewModels.viewQuickBooksCustomerArViewModel)r.DataBoundItem).ToList();
                     Assert.Equal(new[] { "INV5:True", "SO6:False" }, rows.Select(r => r.TransactionNumber + ":" + r.IsSynced).OrderBy(s => s));
@@ -154,12 +154,9 @@ namespace RT_QBOnlineLink.Tests
         private static string PushSelected(Form form, DataGridView grid, int row)
         {
             grid.CurrentCell = grid.Rows[row].Cells[0];
-            Answer(form, () => Invoke(form, "btnPushSelected_Click"));
+            Answer(form, () => TestSystem.Click(form, "btnPushSelected_Click"));
             return (string)typeof(QB_ArListForm).GetField("_result", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
-
-        private static void Invoke(Form form, string handler) =>
-            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
 
         // Answers "No" to every message box the action opens (the update question, then the results).
         private static void Answer(Form form, Action action)

@@ -44,7 +44,7 @@ namespace RT_QBOnlineLink.Tests
                     var vm = GlobalQB.Instance.QBCredentialVM;
                     try
                     {
-                        Click(form, "btnSave_Click");
+                        TestSystem.Click(form, "btnSave_Click");
                         var row = TestSystem.Query("SELECT realmid, syncfromappdailysum, lastsyncartime FROM qbcredential")[0];
                         Assert.Equal(new object[] { "9130", true, arTime }, row);
                         Assert.Equal(interval + 5, Settings.Default.LogMemoryIntervalMinutes);
@@ -64,7 +64,7 @@ namespace RT_QBOnlineLink.Tests
                     Environment.SetEnvironmentVariable("BROWSER_STANDIN_LOG", log);
                     GlobalPM.Instance.LicenseCompanyId = 57;
                     Edit(form, "AuthBrowser", AuthBrowserService.GetTypeList().Single(b => b.Id == (int)AuthBrowserEnum.Chrome));
-                    Click(form, "btnAuthenticateQb_Click");
+                    TestSystem.Click(form, "btnAuthenticateQb_Click");
                     for (var i = 0; i < 50 && !File.Exists(log); i++)
                         Thread.Sleep(100);
                     Assert.Equal(Item(form, "QbRedirectUrl").Value + "?id=57", File.ReadAllText(log).Trim());
@@ -91,7 +91,7 @@ namespace RT_QBOnlineLink.Tests
                     Assert.Equal(new[] { "", "Acme Supply" }, MapVendorService.GetTypeList().Select(v => v.Name));
                     Assert.Equal(new[] { "" }, Choices(form, "ArAccount"));
 
-                    Click(form, "btnGetAccounts_Click");
+                    TestSystem.Click(form, "btnGetAccounts_Click");
                     var stored = TestSystem.Stored("Account").Select(a => (string)a["Id"] + " " + a["Name"]).ToArray();
                     Assert.Equal(stored, TestSystem.Query("SELECT quickbookid || ' ' || name FROM qb_accountmaster ORDER BY quickbookid").Select(r => (string)r[0]));
                     var listed = ((BindingSource)Field(form, "bsAccounts")).List.Cast<MapAccountItem>().Skip(1);
@@ -114,7 +114,7 @@ namespace RT_QBOnlineLink.Tests
                     Edit(form, "ArAccount", Choice(form, "ArAccount", "Cash Drawer"));
                     Edit(form, "CashDebitAccount", Choice(form, "CashDebitAccount", "Tender Clearing"));
                     Edit(form, "QbSalesItemId", Choice(form, "QbSalesItemId", "AR Charge"));
-                    Click(form, "btnSave_Click");
+                    TestSystem.Click(form, "btnSave_Click");
                     var row = TestSystem.Query("SELECT araccountid, cashdebitaccountid, itemid, tendersaccountid FROM qbcredential")[0];
                     Assert.Equal(new object[] { cash, clearing, "31", "" }, row);
                 }
@@ -138,9 +138,6 @@ namespace RT_QBOnlineLink.Tests
 
         private static object Field(object target, string name) =>
             target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-
-        private static void Click(Form form, string handler) =>
-            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
 
         // The row of the property grid (the WinForms PropertyGrid inside the form's PropertyGridControl) showing a property.
         private static GridItem Item(Form form, string property)

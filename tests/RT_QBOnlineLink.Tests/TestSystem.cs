@@ -154,6 +154,10 @@ namespace RT_QBOnlineLink.Tests
             }
         }
 
+        /// <summary>Runs a form's button handler as a click does.</summary>
+        public static void Click(Form form, string handler) =>
+            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+
         public static JObject[] Stored(string entity) => Company.Entities(entity).ToArray();
     }
 }
