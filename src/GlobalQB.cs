@@ -114,7 +114,7 @@ namespace RT_QBOnlineLink
                             {
                                 viewQuickBooksTenderSearchDTO dto = new(companyCode)
                                 {
-                                    DateRangeStart = lastSyncInvoiceTime.Date,
+                                    DateRangeStart = lastSyncInvoiceTime.Date.AddDays(1),
                                     DateRangeEnd = endTime
                                 };
 

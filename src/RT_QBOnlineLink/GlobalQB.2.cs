@@ -233,7 +233,7 @@ namespace RT_QBOnlineLink
         private void UpdateLastSyncInvoiceTime(DateTime? newTime)
         {
             if (!newTime.HasValue) { return; }
-            else if (QBCredential.LastSyncInvoiceTime < newTime) { QBCredential.LastSyncInvoiceTime = newTime; }
+            else if ((QBCredential.LastSyncInvoiceTime ?? DateTime.MinValue) < newTime) { QBCredential.LastSyncInvoiceTime = newTime; }
         }
     }
 }

@@ -157,7 +157,7 @@ namespace RT_QBOnlineLink
         {
             if (!newTime.HasValue) return;
 
-            var currBillTime = QBCredential.LastSyncBillTime;
+            var currBillTime = QBCredential.LastSyncBillTime ?? DateTime.MinValue;
             var newBillTime = newTime;
 
             if (currBillTime < newBillTime)

@@ -17,7 +17,7 @@ namespace RT_QBOnlineLink.Tests
                 var acme = (string)TestSystem.Post("Vendor", new { DisplayName = "Acme Supply" })["Id"];
                 decimal cost = 100.00m, freight = 12.50m, discount = 7.25m, acmeCost = 250.40m, credit = -40.00m;
                 TestSystem.Sql($"UPDATE qbcredential SET syncfromappreceive = true, billsyncinvoicenumasrefnum = true, receivingitemid = '{item}', " +
-                    $"lastsyncbilltime = '{day.AddDays(-1):yyyy-MM-dd}';" +
+                    $"lastsyncbilltime = NULL, createdate = '{day.AddDays(-1):yyyy-MM-dd}';" +
                     "INSERT INTO viewquickbooksreceiving (companycode, storename, vendor, receivingnum, invoicenum, receivedatetime, totalcost, totalfreight, totaldiscountamount, receivedqty) VALUES " +
                     $"(1, 'Main St', 'New Vendor', 'R-1', 'INV-1', '{day:yyyy-MM-dd} 09:00', {cost}, {freight}, {discount}, 4), " +
                     $"(1, 'Main St', 'acme supply', 'R-2', 'INV-2', '{day:yyyy-MM-dd} 10:00', {acmeCost}, 0, 0, 10), " +

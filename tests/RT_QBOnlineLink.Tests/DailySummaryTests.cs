@@ -23,9 +23,9 @@ namespace RT_QBOnlineLink.Tests
                 var id = Accounts.ToDictionary(a => a, a => (string)TestSystem.Post("Account", new { Name = a, AccountType = "Other Current Asset" })["Id"]);
                 TestSystem.Sql($"UPDATE qbcredential SET syncfromappdailysum = true, lastsyncinvoicetime = '{day.AddDays(-1):yyyy-MM-dd}', " +
                     string.Join(", ", id.Where(a => a.Key != "InventoryAssetAccountId").Select(a => $"{a.Key} = '{a.Value}'")) + ";" +
-                    "INSERT INTO viewquickbooksstoredailysummary (companycode, storename, enddate, transactiontype, tax, transactionsubtotal, transactiontotal, costofgoodssold) " +
-                    $"VALUES (1, 'Main St', '{day:yyyy-MM-dd}', 'Sale', {tax}, {subTotal}, {subTotal + tax}, {cost});" +
-                    // fresh tables: the day's first tender has the summary's id, by which the second run's re-read of the day's tenders is skipped
+                    "INSERT INTO viewquickbooksstoredailysummary (id, companycode, storename, enddate, transactiontype, tax, transactionsubtotal, transactiontotal, costofgoodssold) " +
+                    $"VALUES (7, 1, 'Main St', '{day:yyyy-MM-dd}', 'Sale', {tax}, {subTotal}, {subTotal + tax}, {cost});" +
+                    // no tender has the summary's id: a later run that re-read the posted day's tenders would post them again
                     "INSERT INTO viewquickbookstender (companycode, storename, tendertimestamp, tendertype, amount, transactiontype) VALUES " +
                     $"(1, 'Main St', '{day:yyyy-MM-dd} 10:15', 'CASH', {cash1}, 'Sale'), (1, 'Main St', '{day:yyyy-MM-dd} 14:30', 'CREDIT/DEBIT', {card}, 'Sale'), " +
                     $"(1, 'Main St', '{day:yyyy-MM-dd} 16:00', 'CASH', {cash2}, 'Sale');");

@@ -323,7 +323,7 @@ namespace RT_QBOnlineLink
             if (!newTime.HasValue)
                 return;
 
-            if (QBCredential.LastSyncArTime < newTime)
+            if ((QBCredential.LastSyncArTime ?? DateTime.MinValue) < newTime)
             {
                 QBCredential.LastSyncArTime = newTime;
             }
