@@ -633,7 +633,7 @@ namespace RT_QBOnlineLink
 
         private void ad_UpdateCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            IsUpdateComplete = true;
+            IsUpdateComplete = e.Error == null && !e.Cancelled;
         }
 
         
@@ -702,7 +702,7 @@ namespace RT_QBOnlineLink
 
                 if (IsConnectionException(ex) && attemptCount > 0)
                 {
-                    SaveChanges(attemptCount - 1);
+                    return SaveChanges(attemptCount - 1);
                 }
             }
 
@@ -850,11 +850,11 @@ namespace RT_QBOnlineLink
                     System.IO.Directory.CreateDirectory(folderPath);
                 }
 
-                System.IO.StreamWriter writer =
-                    System.IO.File.AppendText(folderPath + "Memory" + dateText + _fileNameEnd);
-                writer.WriteLine(DateTime.Now.ToString() + " - " + Message);
-                writer.Close();
-                writer.Dispose();
+                using (System.IO.StreamWriter writer =
+                    System.IO.File.AppendText(folderPath + "Memory" + dateText + _fileNameEnd))
+                {
+                    writer.WriteLine(DateTime.Now.ToString() + " - " + Message);
+                }
             }
             catch (Exception ex)
             {

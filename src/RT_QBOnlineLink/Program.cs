@@ -28,9 +28,9 @@ namespace RT_QBOnlineLink
                     }
                     catch (AbandonedMutexException)
                     {
+                        // a previous instance ended without releasing the mutex: this instance now holds it
                         obtainedMutex = true;
-                        XtraMessageBox.Show("Another instance is already running!");
-                        Application.Exit();
+                        CheckAndRunApp(mutex);
                     }
                     finally
                     {

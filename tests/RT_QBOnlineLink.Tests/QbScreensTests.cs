@@ -114,7 +114,19 @@ namespace RT_QBOnlineLink.Tests
                     Edit(form, "ArAccount", Choice(form, "ArAccount", "Cash Drawer"));
                     Edit(form, "CashDebitAccount", Choice(form, "CashDebitAccount", "Tender Clearing"));
                     Edit(form, "QbSalesItemId", Choice(form, "QbSalesItemId", "AR Charge"));
-                    TestSystem.Click(form, "btnSave_Click");
+                    // the first write is refused as a dropped connection is: the retried save is the one reported
+                    TestSystem.Sql("CREATE SEQUENCE refuse_once; CREATE FUNCTION refuse_once() RETURNS trigger AS $$ BEGIN " +
+                        "IF nextval('refuse_once') = 1 THEN RAISE EXCEPTION 'The request was aborted'; END IF; RETURN NEW; END $$ LANGUAGE plpgsql; " +
+                        "CREATE TRIGGER refuse_once BEFORE UPDATE ON qbcredential FOR EACH ROW EXECUTE FUNCTION refuse_once();");
+                    try
+                    {
+                        TestSystem.Answer(form, () => TestSystem.Click(form, "btnSave_Click"));
+                    }
+                    finally
+                    {
+                        TestSystem.Sql("DROP TRIGGER refuse_once ON qbcredential; DROP FUNCTION refuse_once(); DROP SEQUENCE refuse_once;");
+                    }
+                    Assert.Equal(DialogResult.OK, form.DialogResult);
                     var row = TestSystem.Query("SELECT araccountid, cashdebitaccountid, itemid, tendersaccountid FROM qbcredential")[0];
                     Assert.Equal(new object[] { cash, clearing, "31", "" }, row);
                 }

@@ -158,6 +158,21 @@ namespace RT_QBOnlineLink.Tests
         public static void Click(Form form, string handler) =>
             form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
 
+        /// <summary>Answers "No" to every message box the action opens over the form.</summary>
+        public static void Answer(Form form, Action action)
+        {
+            using (var timer = new Timer { Interval = 200 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f != form && !(f is MainFormQBO)).ToList())
+                        box.DialogResult = DialogResult.No;
+                };
+                timer.Start();
+                action();
+            }
+        }
+
         public static JObject[] Stored(string entity) => Company.Entities(entity).ToArray();
     }
 }

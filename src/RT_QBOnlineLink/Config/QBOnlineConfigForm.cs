@@ -93,6 +93,7 @@ public partial class QBOnlineConfigForm : XtraForm {
     }
     catch (Exception ex) {
       LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo, false);
+      XtraMessageBox.Show("Error during save.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
     }
   }
 

@@ -232,6 +232,7 @@ namespace RT_QBOnlineLink.Config
             catch (Exception exception)
             {
                 LoggingService.Instance.LogException(exception, GlobalPM.Instance.ExCoreInfo);
+                XtraMessageBox.Show("Error during save.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
         }

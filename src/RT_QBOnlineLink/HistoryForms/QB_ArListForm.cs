@@ -52,6 +52,8 @@ namespace RT_QBOnlineLink.HistoryForms
 
         private void btnApplyFilters_Click(object sender, EventArgs e)
         {
+            if (bgwSyncItems.IsBusy) return; // the background sync still uses the list
+
             GlobalPM pm = GlobalPM.Instance;
 
             _arData.Clear();
@@ -204,6 +206,8 @@ namespace RT_QBOnlineLink.HistoryForms
 
         private void btnPushSelected_Click(object sender, EventArgs e)
         {
+            if (bgwSyncItems.IsBusy) return; // the background sync still uses the counts and flags
+
             try
             {
                 var focusedIdx = gvArData.GetFocusedDataSourceRowIndex();
@@ -285,6 +289,8 @@ namespace RT_QBOnlineLink.HistoryForms
 
         private void btnPushVisible_Click(object sender, EventArgs e)
         {
+            if (bgwSyncItems.IsBusy) return; // a push of the visible records is still running
+
             try
             {
                 List<viewQuickBooksCustomerArViewModel> recordsToSync = new List<viewQuickBooksCustomerArViewModel>();

@@ -8,7 +8,7 @@ namespace RT_QBOnlineLink.Logging
     {
         public LogEntry()
         {
-            this.timestamp = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss.fff");
+            this.timestamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
         }
         [XmlAttribute("id")]
         public long id { get; set; }
