@@ -14,6 +14,7 @@ using RT_QBOnlineLink.HelperClass;
 using RT_QBOnlineLink.Properties;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
@@ -72,7 +73,7 @@ namespace RT_QBOnlineLink
                         if (dr.EndDate != null) retData.Add("TxnDate", StringTools.ConvertDate_QBFormat(dr.EndDate.Value.ToString()));
                         retData.Add("DocNumber", StringTools.RemoveSpecialCharacters(dr.TransactionNumber, "REFNUMBER"));
                         retData.Add("Memo", StringTools.RemoveSpecialCharacters(dr.TransactionNumber, "Memo"));
-                        retData.Add("TotalAmt", Math.Abs(dr.ArCharges.GetValueOrDefault()).ToString("N2").Replace(",", "").Replace("-", ""));
+                        retData.Add("TotalAmt", Math.Abs(dr.ArCharges.GetValueOrDefault()).ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                         if (!string.IsNullOrWhiteSpace(QBCredential.DepositId))
                         {
                             retData.Add("DepositToAccountRef", QBCredential.DepositId);
@@ -171,9 +172,9 @@ namespace RT_QBOnlineLink
                         foreach (var DtInfo in InvoiceItemList.ArInvoiceInfo.ToList())
                         {
                             if (ItemInfos.ToString() == "")
-                                ItemInfos.Append(DtInfo.Id + "=" + DtInfo.Amount.ToString("N2"));
+                                ItemInfos.Append(DtInfo.Id + "=" + DtInfo.Amount.ToString("N2", CultureInfo.InvariantCulture));
                             else
-                                ItemInfos.Append("^" + DtInfo.Id + "=" + DtInfo.Amount.ToString("N2"));
+                                ItemInfos.Append("^" + DtInfo.Id + "=" + DtInfo.Amount.ToString("N2", CultureInfo.InvariantCulture));
                         }
                     }
                 }

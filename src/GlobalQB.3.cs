@@ -68,14 +68,14 @@ namespace RT_QBOnlineLink {
                     qbCustomerNew = _rtCustomers.FirstOrDefault(f =>
                         (!string.IsNullOrWhiteSpace(f.FirstName.Trim().ToLower()) || !string.IsNullOrWhiteSpace(f.LastName.Trim().ToLower())) &&
                         (qbDisplayName.Trim().ToLower().Contains(f.FirstName.Trim().ToLower()) && qbDisplayName.Trim().ToLower().Contains(f.LastName.Trim().ToLower()) &&
-                        StringTools.AlphaNumOnly(f.Phone).Equals(qbPrimaryPhone)) && f.PrimaryZip.IsEqual(qbPostalCode));
+                        StringTools.AlphaNumOnly(f.Phone).Replace(" ", "").Equals(qbPrimaryPhone)) && f.PrimaryZip.IsEqual(qbPostalCode));
 
                     // If couldn't match the first and last name with phone and postal code, try without postal code
                     if (qbCustomerNew == null)
                         qbCustomerNew = _rtCustomers.FirstOrDefault(f =>
                             (!string.IsNullOrWhiteSpace(f.FirstName.Trim().ToLower()) || !string.IsNullOrWhiteSpace(f.LastName.Trim().ToLower())) &&
                             (qbDisplayName.Trim().ToLower().Contains(f.FirstName.Trim().ToLower()) && qbDisplayName.Trim().ToLower().Contains(f.LastName.Trim().ToLower()) &&
-                            StringTools.AlphaNumOnly(f.Phone).Equals(qbPrimaryPhone)));
+                            StringTools.AlphaNumOnly(f.Phone).Replace(" ", "").Equals(qbPrimaryPhone)));
                 }
 
                 if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbPrimaryPhone))

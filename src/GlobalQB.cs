@@ -29,16 +29,16 @@ namespace RT_QBOnlineLink
             {
                 try
                 {
-                    if (string.IsNullOrWhiteSpace(QBCredential.CogsAccountId) &&
-                        !QBCredential.CogsAccountId.Equals("0") &&
-                        string.IsNullOrWhiteSpace(QBCredential.InventoryAssetAccountId) &&
-                        !QBCredential.InventoryAssetAccountId.Equals("0") &&
-                        string.IsNullOrWhiteSpace(QBCredential.SubTotalAccountId) &&
-                        !QBCredential.SubTotalAccountId.Equals("0") &&
-                        string.IsNullOrWhiteSpace(QBCredential.TaxCollectedAccountId) &&
-                        !QBCredential.TaxCollectedAccountId.Equals("0") &&
-                        string.IsNullOrWhiteSpace(QBCredential.MerchandiseSalesAccountId) &&
-                        !QBCredential.MerchandiseSalesAccountId.Equals("0"))
+                    if ((string.IsNullOrWhiteSpace(QBCredential.CogsAccountId) ||
+                         QBCredential.CogsAccountId.Equals("0")) &&
+                        (string.IsNullOrWhiteSpace(QBCredential.InventoryAssetAccountId) ||
+                         QBCredential.InventoryAssetAccountId.Equals("0")) &&
+                        (string.IsNullOrWhiteSpace(QBCredential.SubTotalAccountId) ||
+                         QBCredential.SubTotalAccountId.Equals("0")) &&
+                        (string.IsNullOrWhiteSpace(QBCredential.TaxCollectedAccountId) ||
+                         QBCredential.TaxCollectedAccountId.Equals("0")) &&
+                        (string.IsNullOrWhiteSpace(QBCredential.MerchandiseSalesAccountId) ||
+                         QBCredential.MerchandiseSalesAccountId.Equals("0")))
                     {
                         //No sync possible accounting structure not setup properly.
                     }
@@ -108,7 +108,7 @@ namespace RT_QBOnlineLink
                                 }
                             }
 
-                            response = $"{Environment.NewLine}Retrieved Store Sales Totals";
+                            response += $"{Environment.NewLine}Retrieved Store Sales Totals";
 
                             using (viewQuickBooksTenderService service = new())
                             {

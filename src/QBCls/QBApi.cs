@@ -180,9 +180,14 @@ namespace QBCls
             return "query?query=" + Uri.EscapeDataString(sql);
         }
 
+        // Throws the query's error, so that a failed read is not taken for an empty one.
         internal static List<T> ReadAll<T>(QBCredentialViewModel cred, string entity, string select, Action<T, JObject> fill = null)
         {
-            Query(cred, entity, select, out List<JObject> rows);
+            string error = Query(cred, entity, select, out List<JObject> rows);
+            if (error != null)
+            {
+                throw new Exception(error);
+            }
             return rows.Select(r => ToModel(r, fill)).ToList();
         }
 

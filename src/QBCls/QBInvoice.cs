@@ -44,9 +44,14 @@ namespace QBCls
             }
         }
 
+        // Throws the query's error, so that a failed read is not taken for an empty one.
         private static List<Invoice> Read(QBCredentialViewModel cred, string select)
         {
-            QBApi.Query(cred, "Invoice", select, out List<JObject> rows);
+            string error = QBApi.Query(cred, "Invoice", select, out List<JObject> rows);
+            if (error != null)
+            {
+                throw new Exception(error);
+            }
             return rows.Select(ToInvoice).ToList();
         }
 

@@ -25,9 +25,14 @@ namespace QBCls
             return rows.Select(ToPayment).ToList();
         }
 
+        // Throws the query's error, so that a failed lookup is not taken for a missing payment.
         public static List<Payment> QueryPayment(string quotedId, QBCredentialViewModel cred)
         {
-            QBApi.Query(cred, "Payment", "select * from Payment where Id = " + QBApi.Quote(quotedId), out List<JObject> rows);
+            string error = QBApi.Query(cred, "Payment", "select * from Payment where Id = " + QBApi.Quote(quotedId), out List<JObject> rows);
+            if (error != null)
+            {
+                throw new Exception(error);
+            }
             return rows.Select(ToPayment).ToList();
         }
 

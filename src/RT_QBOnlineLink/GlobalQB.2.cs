@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using RT2_5.Models;
@@ -33,7 +34,7 @@ namespace RT_QBOnlineLink
 
                 if (string.IsNullOrWhiteSpace(QBCredential.CogsAccountId) && string.IsNullOrWhiteSpace(QBCredential.InventoryAssetAccountId) && string.IsNullOrWhiteSpace(QBCredential.SubTotalAccountId) && string.IsNullOrWhiteSpace(QBCredential.TaxCollectedAccountId) && string.IsNullOrWhiteSpace(QBCredential.MerchandiseSalesAccountId)) { goto endADD; }
                 if (!string.IsNullOrWhiteSpace(QBCredential.CogsAccountId) ^ !string.IsNullOrWhiteSpace(QBCredential.InventoryAssetAccountId)) { goto endADD; }
-                int salesMapped = (!string.IsNullOrWhiteSpace(QBCredential.SubTotalAccountId) ? 1 : 0) + (!string.IsNullOrWhiteSpace(QBCredential.TaxCollectedAccountId) || dr.Tax == 0M ? 1 : 0) + (!string.IsNullOrWhiteSpace(QBCredential.MerchandiseSalesAccountId) ? 1 : 0);
+                int salesMapped = (!string.IsNullOrWhiteSpace(QBCredential.SubTotalAccountId) ? 1 : 0) + (!string.IsNullOrWhiteSpace(QBCredential.TaxCollectedAccountId) || dr.Tax == 0M && !string.IsNullOrWhiteSpace(QBCredential.SubTotalAccountId + QBCredential.MerchandiseSalesAccountId) ? 1 : 0) + (!string.IsNullOrWhiteSpace(QBCredential.MerchandiseSalesAccountId) ? 1 : 0);
                 if (salesMapped > 0 && salesMapped < 3) { goto endADD; }
 
                 retVal += string.Format("{0}Syncing Store: {1}, For Date: {2}", Environment.NewLine, dr.StoreName, dr.EndDate);
@@ -126,8 +127,8 @@ namespace RT_QBOnlineLink
                     decimal allotmentAmt = Math.Abs(dr.CostOfGoodsSold ?? 0M);
 
                     string StartDC = dr.CostOfGoodsSold < 0M ? Credit : Debit;
-                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.CogsAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
-                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.CogsAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
+                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.CogsAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.CogsAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                 }
 
                 if (!string.IsNullOrWhiteSpace(QBCredential.InventoryAssetAccountId)) // MerchandiseCostVariance
@@ -135,8 +136,8 @@ namespace RT_QBOnlineLink
                     decimal allotmentAmt = Math.Abs(dr.CostOfGoodsSold ?? 0M);
 
                     string StartDC = dr.CostOfGoodsSold < 0M ? Debit : Credit;
-                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.InventoryAssetAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
-                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.InventoryAssetAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
+                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.InventoryAssetAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.InventoryAssetAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                 }
 
                 if (!string.IsNullOrWhiteSpace(QBCredential.SubTotalAccountId)) // TransactionSubTotal
@@ -144,8 +145,8 @@ namespace RT_QBOnlineLink
                     decimal allotmentAmt = Math.Abs(dr.TransactionSubTotal ?? 0M);
 
                     string StartDC = dr.TransactionSubTotal < 0M ? Debit : Credit;
-                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.SubTotalAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
-                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.SubTotalAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
+                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.SubTotalAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.SubTotalAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                 }
 
                 if (!string.IsNullOrWhiteSpace(QBCredential.TaxCollectedAccountId)) // Tax
@@ -153,8 +154,8 @@ namespace RT_QBOnlineLink
                     decimal allotmentAmt = Math.Abs(dr.Tax ?? 0M);
 
                     string StartDC = dr.Tax < 0M ? Debit : Credit;
-                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.TaxCollectedAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
-                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.TaxCollectedAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
+                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.TaxCollectedAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.TaxCollectedAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                 }
 
                 if (!string.IsNullOrWhiteSpace(QBCredential.MerchandiseSalesAccountId)) // MerchandiseSales
@@ -163,8 +164,8 @@ namespace RT_QBOnlineLink
                     decimal allotmentAmt = Math.Abs(merchdandise);
 
                     string StartDC = merchdandise < 0M ? Credit : Debit;
-                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.MerchandiseSalesAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
-                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.MerchandiseSalesAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
+                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.MerchandiseSalesAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.MerchandiseSalesAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                 }
 
                 if (!string.IsNullOrWhiteSpace(QBCredential.TendersAccountId) && !string.IsNullOrWhiteSpace(QBCredential.TenderCounterAccountId))// tender totals
@@ -172,12 +173,12 @@ namespace RT_QBOnlineLink
                     // Master Debit and Credit
                     decimal allotmentAmt = Math.Abs(dr.TendersCollected);
                     string StartDC = dr.TendersCollected < 0M ? Credit : Debit;
-                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.TendersAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
-                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.TendersAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
+                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.TendersAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                    else ItemInfos.Append("^" + StartDC + "=" + QBCredential.TendersAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                     decimal allotmentAmt1 = Math.Abs(dr.TendersCollected);
                     string StartDC1 = dr.TendersCollected < 0M ? Debit : Credit;
-                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC1 + "=" + QBCredential.TenderCounterAccountId + "=" + dr.StoreName + "=" + allotmentAmt1.ToString("N2").Replace(",", "").Replace("-", ""));
-                    else ItemInfos.Append("^" + StartDC1 + "=" + QBCredential.TenderCounterAccountId + "=" + dr.StoreName + "=" + allotmentAmt1.ToString("N2").Replace(",", "").Replace("-", ""));
+                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC1 + "=" + QBCredential.TenderCounterAccountId + "=" + dr.StoreName + "=" + allotmentAmt1.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                    else ItemInfos.Append("^" + StartDC1 + "=" + QBCredential.TenderCounterAccountId + "=" + dr.StoreName + "=" + allotmentAmt1.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                 }
                 else if (!string.IsNullOrWhiteSpace(QBCredential.CashCreditAccountId) && !string.IsNullOrWhiteSpace(QBCredential.CashDebitAccountId))// tender totals
                 {
@@ -195,8 +196,8 @@ namespace RT_QBOnlineLink
                                 string StartDC = ten.Amount < 0 ? Debit : Credit;
                                 var allotSecNum = ten.TenderType + " " + dr.StoreName;
 
-                                if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + ten.CreditAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
-                                else ItemInfos.Append("^" + StartDC + "=" + ten.CreditAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
+                                if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + ten.CreditAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                                else ItemInfos.Append("^" + StartDC + "=" + ten.CreditAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                             }
                         }
 
@@ -209,10 +210,15 @@ namespace RT_QBOnlineLink
                                 string StartDC = ten.Amount > 0M ? Debit : Credit;
                                 var allotSecNum = ten.TenderType + " " + dr.StoreName;
 
-                                if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + ten.DebitAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
-                                else ItemInfos.Append("^" + StartDC + "=" + ten.DebitAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2").Replace(",", "").Replace("-", ""));
+                                if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + ten.DebitAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                                else ItemInfos.Append("^" + StartDC + "=" + ten.DebitAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                             }
                         }
+                    }
+                    else
+                    {
+                        retVal.ErrorMsg = "Tender Credit Total " + creditTotal + " Does Not Match Debit Total " + debitTotal;
+                        return retVal;
                     }
                 }
                 else

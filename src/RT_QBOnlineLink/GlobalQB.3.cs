@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using EntityServices.DTO;
 using EntityServices.Services;
@@ -234,7 +235,7 @@ namespace RT_QBOnlineLink
 
                 retData.Add("DocNumber", EntityServices.Utilities.StringTools.RemoveSpecialCharacters(dr.TransactionNumber, "REFNUMBER"));
                 retData.Add("PrivateNote", EntityServices.Utilities.StringTools.RemoveSpecialCharacters(dr.TransactionNumber, "Memo"));
-                retData.Add("TotalAmt", (dr.ArPayments ?? 0).ToString());
+                retData.Add("TotalAmt", (dr.ArPayments ?? 0).ToString(CultureInfo.InvariantCulture));
 
                 if (!string.IsNullOrWhiteSpace(QBCredential.DepositId))
                     retData.Add("DepositToAccountRef", QBCredential.DepositId);
@@ -391,7 +392,7 @@ namespace RT_QBOnlineLink
                                     qb_SyncHistory.TxnID = TxnID;
                                     qb_SyncHistory.SyncToken = Convert.ToInt32(SyncToken);
                                     qb_SyncHistory.Type = DocType;
-                                    qb_SyncHistory.SyncAmount = dr.ArCharges ?? 0;
+                                    qb_SyncHistory.SyncAmount = dr.ArPayments ?? 0;
                                     qb_SyncHistory.StoreName = dr.StoreName;
                                     qb_SyncHistory.CustomerName = dr.CustomerFullName;
                                     qb_SyncHistory.VendorName = string.Empty;

@@ -37,7 +37,7 @@ namespace RT_QBOnlineLink
                 {
                     SaveResult saveRes;
                     var customerDisplayName = StringTools.RemoveSpecialCharacters(customerInfo.CustomerDisplayName, "Customer");
-                    if (_rawQbCustomers != null && _rawQbCustomers.Count > 0)
+                    if (_rawQbCustomers != null)
                     {
                         var Customer = _rawQbCustomers.FirstOrDefault(f => f.DisplayName.IsEqual(customerDisplayName) && f.CompanyName.IsEqual(customerInfo.CustomerCompany));
                         if (Customer != null)
@@ -291,11 +291,11 @@ namespace RT_QBOnlineLink
                     }
                     Log += $"{Environment.NewLine}Could Not Match via Email";
                 }
-                if (!string.IsNullOrWhiteSpace(company))
+                if (!string.IsNullOrWhiteSpace(company) && !string.IsNullOrWhiteSpace(phone))
                 {
                     qbCustomer = qbCustomers.FirstOrDefault(f => f.DisplayName.Trim().ToLower().Contains(company)
-                                                                      && (StringTools.AlphaNumOnly(f.PrimaryPhone).Equals(phone))
-                                                                     && (f.PostalCode.Trim().ToLower().Contains(zip)));
+                                                                      && (StringTools.AlphaNumOnly(f.PrimaryPhone).Replace(" ", "").Equals(phone))
+                                                                     && ((f.PostalCode ?? string.Empty).Trim().ToLower().Contains(zip)));
                     if (qbCustomer != null)
                     {
                         Log += $"{Environment.NewLine}Found QuickBookId via Company, Phone, and Postal Code: {qbCustomer.QuickBookId}";
@@ -305,11 +305,11 @@ namespace RT_QBOnlineLink
                     }
                     Log += $"{Environment.NewLine}Could Not Match via Company, Phone, and Postal Code";
                 }
-                if (!string.IsNullOrWhiteSpace(firstName) || !string.IsNullOrWhiteSpace(lastName))
+                if ((!string.IsNullOrWhiteSpace(firstName) || !string.IsNullOrWhiteSpace(lastName)) && !string.IsNullOrWhiteSpace(phone))
                 {
                     qbCustomer = qbCustomers.FirstOrDefault(f => (f.DisplayName.Trim().ToLower().Contains(firstName) && f.DisplayName.Trim().ToLower().Contains(lastName))
-                                                                      && (StringTools.AlphaNumOnly(f.PrimaryPhone).Equals(phone))
-                                                                     && (f.PostalCode.Trim().ToLower().Contains(zip)));
+                                                                      && (StringTools.AlphaNumOnly(f.PrimaryPhone).Replace(" ", "").Equals(phone))
+                                                                     && ((f.PostalCode ?? string.Empty).Trim().ToLower().Contains(zip)));
                     if (qbCustomer != null)
                     {
                         Log += $"{Environment.NewLine}Found QuickBookId via Name, Phone, and Postal Code: {qbCustomer.QuickBookId}";
@@ -319,7 +319,7 @@ namespace RT_QBOnlineLink
                     }
                     Log += $"{Environment.NewLine}Could Not Match via Name, Phone, and Postal Code";
                     qbCustomer = qbCustomers.FirstOrDefault(f => (f.DisplayName.Trim().ToLower().Contains(firstName) && f.DisplayName.Trim().ToLower().Contains(lastName))
-                                                                      && (StringTools.AlphaNumOnly(f.PrimaryPhone).Equals(phone)));
+                                                                      && (StringTools.AlphaNumOnly(f.PrimaryPhone).Replace(" ", "").Equals(phone)));
                     if (qbCustomer != null)
                     {
                         Log += $"{Environment.NewLine}Found QuickBookId via Name and Phone: {qbCustomer.QuickBookId}";
@@ -334,7 +334,7 @@ namespace RT_QBOnlineLink
                 }
                 if (!string.IsNullOrWhiteSpace(phone))
                 {
-                    qbCustomer = qbCustomers.FirstOrDefault(f => (!string.IsNullOrWhiteSpace(f.PrimaryPhone) && StringTools.AlphaNumOnly(f.PrimaryPhone).Equals(phone)));
+                    qbCustomer = qbCustomers.FirstOrDefault(f => (!string.IsNullOrWhiteSpace(f.PrimaryPhone) && StringTools.AlphaNumOnly(f.PrimaryPhone).Replace(" ", "").Equals(phone)));
                     if (qbCustomer != null)
                     {
                         Log += $"{Environment.NewLine}Found QuickBookId via Phone: {qbCustomer.QuickBookId}";

@@ -235,6 +235,7 @@ namespace RT_QBOnlineLink
                     }
                 }
             }
+            logString += Environment.NewLine + strLog;
 
             if (eList.Count > 0)
             {

@@ -7,6 +7,7 @@ using QBCls.Models;
 using RT2_5.Models;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -139,8 +140,8 @@ namespace RT_QBOnlineLink
 
                 rmCost -= dr.TotalDiscountAmount;
 
-                ItemInfos.Append(qbItemId + "==" + dr.ReceivedQty.GetValueOrDefault().ToString().Replace("-", "") +
-                                 "=" + rmCost.ToString("N2").Replace(",", "").Replace("-", "") +
+                ItemInfos.Append(qbItemId + "==" + dr.ReceivedQty.GetValueOrDefault().ToString(CultureInfo.InvariantCulture).Replace("-", "") +
+                                 "=" + rmCost.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", "") +
                                  "="+ acctRef);
                 result.IsMatch = true;
             }

@@ -102,9 +102,10 @@ namespace RT_QBOnlineLink
                 request.Headers[HttpRequestHeader.Authorization] = encoded;
                 byte[] _byteVersion = Encoding.ASCII.GetBytes(content);
                 request.ContentLength = _byteVersion.Length;
-                Stream stream = request.GetRequestStream();
-                stream.Write(_byteVersion, 0, _byteVersion.Length);
-                stream.Close();
+                using (Stream stream = request.GetRequestStream())
+                {
+                    stream.Write(_byteVersion, 0, _byteVersion.Length);
+                }
                 try
                 {
                     var httpResponse = (HttpWebResponse)request.GetResponse();
@@ -168,6 +169,10 @@ namespace RT_QBOnlineLink
 
                             }
                         }
+                    }
+                    else
+                    {
+                        retStatus = retStatus + Environment.NewLine + "Refresh Error: " + ex.Message;
                     }
                 }
                 if (!refreshError && QBCredential != null && !QBCredential.IsNullEntity && QBCredential.RowState == System.Data.DataRowState.Modified)

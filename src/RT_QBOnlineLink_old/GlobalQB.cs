@@ -335,6 +335,11 @@ namespace RT_QBOnlineLink
                                                     qbCustomerRec = qbCustomerList.FirstOrDefault(t =>
                                                         t.QuickBooksId == item.CustomerRef.value);
 
+                                                    if (qbCustomerRec == null)
+                                                    {
+                                                        continue; // counted below as an invalid customer
+                                                    }
+
                                                     var custMapping = new QBCustomerMappingViewModel(qbCustomerRec);
                                                     
                                                     custMapping.CustomerId = qbCustomerRec.Id;

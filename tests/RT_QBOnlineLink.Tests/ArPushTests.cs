@@ -12,13 +12,14 @@ namespace RT_QBOnlineLink.Tests
     public class ArPushTests
     {
         // Starts the program with AR push on, an item and (unless withDeposit is false) a deposit account mapped,
-        // and one customer already in QuickBooks.
-        private static MainFormQBO Start(bool withDeposit = true)
+        // and (unless withCustomer is false) one customer already in QuickBooks.
+        private static MainFormQBO Start(bool withDeposit = true, bool withCustomer = true)
         {
             var form = TestSystem.Start("syncfromapparpush = true, lastsyncartime = now() - interval '1 day'");
             var account = TestSystem.Post("Account", new { Name = "Undeposited Funds", AccountType = "Other Current Asset" });
             var item = TestSystem.Post("Item", new { Name = "AR Charge", Type = "Service" });
-            TestSystem.Post("Customer", new { DisplayName = "Walk In", GivenName = "Walk", FamilyName = "In" });
+            if (withCustomer)
+                TestSystem.Post("Customer", new { DisplayName = "Walk In", GivenName = "Walk", FamilyName = "In" });
             GlobalQB.Instance.QBCredential.ItemId = (string)item["Id"];
             GlobalQB.Instance.QBCredential.DepositId = withDeposit ? (string)account["Id"] : "";
             return form;
@@ -60,6 +61,28 @@ namespace RT_QBOnlineLink.Tests
                 Assert.Single(TestSystem.Stored("Invoice"));
                 Assert.Equal(2, TestSystem.Stored("Customer").Length);
                 Assert.Equal(1L, TestSystem.Scalar("SELECT count(*) FROM qb_synchistory"));
+            }
+        }
+
+        [Fact]
+        public void OrdersGetTheirOwnCustomerInAnEmptyCompanyAndWithoutPhone()
+        {
+            using (Start(withCustomer: false))
+            {
+                string CustomerOf(string invoice) => (string)Stored("Invoice", "DocNumber", invoice)["CustomerRef"]["value"];
+                Ar("INV3", "Sale", 30m, 0, customerCode: 3);
+                GlobalQB.Instance.StartArPush();
+                Assert.Equal((string)Stored("Customer", "DisplayName", "Ann Lee3 - C3")["Id"], CustomerOf("INV3"));
+
+                // neither a part of the name nor the company, with no phone to go with them, links another customer
+                TestSystem.Post("Customer", new { DisplayName = "Joann Lee99" });
+                TestSystem.Post("Customer", new { DisplayName = "Acme Supply Co" });
+                Ar("INV9", "Sale", 10m, 0, customerCode: 9);
+                Ar("INV4", "Sale", 12m, 0, customerCode: 4);
+                TestSystem.Sql("UPDATE viewquickbookscustomerar SET customercompany = 'Acme' WHERE transactionnumber = 'INV4'");
+                GlobalQB.Instance.StartArPush();
+                Assert.Equal((string)Stored("Customer", "DisplayName", "Ann Lee9 - C9")["Id"], CustomerOf("INV9"));
+                Assert.Equal((string)Stored("Customer", "DisplayName", "Ann Lee4 - C4")["Id"], CustomerOf("INV4"));
             }
         }
 
@@ -154,23 +177,8 @@ namespace RT_QBOnlineLink.Tests
         private static string PushSelected(Form form, DataGridView grid, int row)
         {
             grid.CurrentCell = grid.Rows[row].Cells[0];
-            Answer(form, () => TestSystem.Click(form, "btnPushSelected_Click"));
+            TestSystem.Answer(form, () => TestSystem.Click(form, "btnPushSelected_Click"));
             return (string)typeof(QB_ArListForm).GetField("_result", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        // Answers "No" to every message box the action opens (the update question, then the results).
-        private static void Answer(Form form, Action action)
-        {
-            using (var timer = new Timer { Interval = 200 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f != form && !(f is MainFormQBO)).ToList())
-                        box.DialogResult = DialogResult.No;
-                };
-                timer.Start();
-                action();
-            }
         }
     }
 }

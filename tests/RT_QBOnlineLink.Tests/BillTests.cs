@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace RT_QBOnlineLink.Tests
@@ -24,7 +26,17 @@ namespace RT_QBOnlineLink.Tests
                     $"(1, 'Main St', 'Acme Supply', 'R-3', 'INV-3', '{day:yyyy-MM-dd} 11:00', {credit}, 0, 0, -2);");
                 GlobalQB.Instance.LoadQBOConfig();
 
-                GlobalQB.Instance.SyncBillStart();
+                // amounts reach QuickBooks whole where the decimal separator is a comma
+                var culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    GlobalQB.Instance.SyncBillStart();
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentCulture = culture;
+                }
 
                 var newVendor = TestSystem.Stored("Vendor").Single(v => ((string)v["DisplayName"]).Equals("New Vendor", StringComparison.OrdinalIgnoreCase));
                 Assert.Equal(1L, TestSystem.Scalar($"SELECT count(*) FROM qb_vendormaster WHERE quickbookid = {newVendor["Id"]} AND upper(displayname) = 'NEW VENDOR'"));

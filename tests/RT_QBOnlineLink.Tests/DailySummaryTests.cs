@@ -64,6 +64,17 @@ namespace RT_QBOnlineLink.Tests
                 Assert.Equal(expected.OrderBy(l => l.ToString()), lines.OrderBy(l => l.ToString()));
                 Assert.Equal((string)journal["Id"], TestSystem.Scalar("SELECT txnid FROM qb_synchistory WHERE type = 'JournalEntry'"));
                 Assert.Equal(day, TestSystem.Scalar("SELECT lastsyncinvoicetime FROM qbcredential"));
+
+                // with only the cost accounts mapped, a day without tax posts its cost lines
+                TestSystem.Sql("UPDATE qbcredential SET subtotalaccountid = NULL, taxcollectedaccountid = NULL, merchandisesalesaccountid = NULL, " +
+                    $"lastsyncinvoicetime = '{day.AddDays(-3):yyyy-MM-dd}';" +
+                    "INSERT INTO viewquickbooksstoredailysummary (id, companycode, storename, enddate, transactiontype, tax, transactionsubtotal, transactiontotal, costofgoodssold) " +
+                    $"VALUES (8, 1, 'Side St', '{day.AddDays(-2):yyyy-MM-dd}', 'Sale', 0, 40, 40, {cost});");
+                GlobalQB.Instance.LoadQBOConfig();
+                GlobalQB.Instance.StartDailySummarySync();
+                var side = TestSystem.Stored("JournalEntry").Single(j => (string)j["DocNumber"] == "StoreSum_8");
+                Assert.Equal(new[] { ("Credit", id["InventoryAssetAccountId"], cost), ("Debit", id["CogsAccountId"], cost) },
+                    side["Line"].Select(l => ((string)l["JournalEntryLineDetail"]["PostingType"], (string)l["JournalEntryLineDetail"]["AccountRef"]["value"], (decimal)l["Amount"])).OrderBy(l => l.Item1));
             }
         }
     }

@@ -24,6 +24,16 @@ namespace RT_QBOnlineLink.Tests
                 Assert.Equal(TestSystem.Company.AccessToken, row[0]);
                 Assert.Equal(TestSystem.Company.RefreshToken, row[1]);
 
+                // reads with the access token the refresh replaced report the refusal rather than an empty answer
+                var cred = GlobalQB.Instance.QBCredential;
+                var fresh = cred.AccessToken;
+                cred.AccessToken = oldAccess;
+                const string refused = "Token expired or invalid";
+                Assert.Contains(refused, GlobalQB.Instance.GetAccounts());
+                Assert.Equal(refused, Assert.ThrowsAny<Exception>(() => QBInvoice.Get_Invoice(DateTime.Today, GlobalQB.Instance.QBCredentialVM)).Message);
+                Assert.Equal(refused, Assert.ThrowsAny<Exception>(() => QBPayment.QueryPayment("'1'", GlobalQB.Instance.QBCredentialVM)).Message);
+                cred.AccessToken = fresh;
+
                 var account = TestSystem.Post("Account", new { Name = "Checking", AccountType = "Bank" });
                 GlobalQB.Instance.GetAccounts();
                 Assert.Equal((string)account["Id"], TestSystem.Scalar("SELECT quickbookid FROM qb_accountmaster WHERE name = 'Checking'")?.ToString());

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 using EntityServices.DTO;
 using EntityServices.Services;
@@ -85,7 +86,7 @@ namespace RT_QBOnlineLink
                         if (!string.IsNullOrWhiteSpace(txnLineID))
                         {
                             values.Add("TxnLineID", txnLineID);
-                            values.Add("LineCost", dr.TotalCost.GetValueOrDefault().ToString());
+                            values.Add("LineCost", dr.TotalCost.GetValueOrDefault().ToString(CultureInfo.InvariantCulture));
                         }
 
                         mod_result = QBBill.Modify_Bill(values, ref newTxnID, ref txnLineIDFound, QBCredentialVM);
@@ -212,7 +213,7 @@ namespace RT_QBOnlineLink
                             values.Add("TxnLineID", txnLineID);
                             decimal cost = dr.TotalCost.GetValueOrDefault();
                             if (cost < 0) { cost = 0 - cost; }
-                            values.Add("LineCost", cost.ToString());
+                            values.Add("LineCost", cost.ToString(CultureInfo.InvariantCulture));
                         }
 
                         mod_result = QBVendorCredit.Modify_VendorCredit(values, ref newTxnID, ref txnLineIDFound, QBCredentialVM);
@@ -247,6 +248,10 @@ namespace RT_QBOnlineLink
                             newErrorLogItem.DocNumber = match.ReceivingNum;
                             entsToSave.Add(newErrorLogItem);
                         }
+                    }
+                    else
+                    {
+                        LoggingService.Instance.LogTrace("SyncBill", "VendorCredit '" + dr.ReceivingNum + "' Failed. No Query Result: " + query_result, GlobalPM.Instance.LoggingLevel);
                     }
                 }
                 else

@@ -2,6 +2,7 @@ using RT2_5.Models;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -153,7 +154,7 @@ namespace RT_QBOnlineLink
                     Amount = Math.Abs((decimal)dr.ArCharges);
                 }
 
-                ItemInfos.Append(qbItemId + "==1=" + Amount.ToString("N2").Replace(",", "").Replace("-", "") + "=" + startTime);
+                ItemInfos.Append(qbItemId + "==1=" + Amount.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", "") + "=" + startTime);
                 result.IsMatch = true;
             }
             catch (Exception ex)
@@ -185,7 +186,7 @@ namespace RT_QBOnlineLink
                     Amount = (decimal)dr.ArCharges;
                 }
 
-                roundedAmountStr = Amount.ToString("N2")
+                roundedAmountStr = Amount.ToString("N2", CultureInfo.InvariantCulture)
                                          .Replace(",", "")
                                          .Replace("-", "");
 
