@@ -180,15 +180,20 @@ namespace QBCls
             return "query?query=" + Uri.EscapeDataString(sql);
         }
 
-        // Throws the query's error, so that a failed read is not taken for an empty one.
-        internal static List<T> ReadAll<T>(QBCredentialViewModel cred, string entity, string select, Action<T, JObject> fill = null)
+        // The rows of a select; throws the query's error, so that a failed read is not taken for an empty one.
+        internal static List<JObject> Rows(QBCredentialViewModel cred, string entity, string select)
         {
             string error = Query(cred, entity, select, out List<JObject> rows);
             if (error != null)
             {
                 throw new Exception(error);
             }
-            return rows.Select(r => ToModel(r, fill)).ToList();
+            return rows;
+        }
+
+        internal static List<T> ReadAll<T>(QBCredentialViewModel cred, string entity, string select, Action<T, JObject> fill = null)
+        {
+            return Rows(cred, entity, select).Select(r => ToModel(r, fill)).ToList();
         }
 
         internal static T ToModel<T>(JObject row, Action<T, JObject> fill)

@@ -44,15 +44,9 @@ namespace QBCls
             }
         }
 
-        // Throws the query's error, so that a failed read is not taken for an empty one.
         private static List<Invoice> Read(QBCredentialViewModel cred, string select)
         {
-            string error = QBApi.Query(cred, "Invoice", select, out List<JObject> rows);
-            if (error != null)
-            {
-                throw new Exception(error);
-            }
-            return rows.Select(ToInvoice).ToList();
+            return QBApi.Rows(cred, "Invoice", select).Select(ToInvoice).ToList();
         }
 
         private static Invoice ToInvoice(JObject row)

@@ -25,15 +25,9 @@ namespace QBCls
             return rows.Select(ToPayment).ToList();
         }
 
-        // Throws the query's error, so that a failed lookup is not taken for a missing payment.
         public static List<Payment> QueryPayment(string quotedId, QBCredentialViewModel cred)
         {
-            string error = QBApi.Query(cred, "Payment", "select * from Payment where Id = " + QBApi.Quote(quotedId), out List<JObject> rows);
-            if (error != null)
-            {
-                throw new Exception(error);
-            }
-            return rows.Select(ToPayment).ToList();
+            return QBApi.Rows(cred, "Payment", "select * from Payment where Id = " + QBApi.Quote(quotedId)).Select(ToPayment).ToList();
         }
 
         // Keys: CustomerRefID, ItemsInfo (InvoiceId=Amount, '^' between lines), TxnDate, DocNumber, PrivateNote, TotalAmt, DepositToAccountRef.
