@@ -138,19 +138,19 @@ namespace RT_QBOnlineLink
         {
             int cusId; int.TryParse(CusID, out cusId);
 
-            var I_QB_CustomerMaster = QB_CustomerMaster.Create(GlobalPM.Instance.PersistenceManager, QBCredential.CompanyCode, cusId, LoggingService.Instance, GlobalPM.Instance.LoggingLevel);
-            I_QB_CustomerMaster.DisplayName = StringTools.RemoveSpecialCharacters(customerInfo.CustomerDisplayName, "Customer");
-            I_QB_CustomerMaster.Active = true;
-            I_QB_CustomerMaster.RtCustomerCode = customerInfo.RtCustomerCode;
-            I_QB_CustomerMaster.PrimaryPhone = customerInfo.CustomerPhone;
-            I_QB_CustomerMaster.PrimaryEmailAddr = customerInfo.CustomerEmail;
-            I_QB_CustomerMaster.GivenName = customerInfo.SyncFirstName;
-            I_QB_CustomerMaster.FamilyName = customerInfo.CustomerLastName;
-            I_QB_CustomerMaster.CompanyName = customerInfo.CustomerCompany;
-            I_QB_CustomerMaster.PostalCode = customerInfo.CustomerZip;
+            var customerMaster = QB_CustomerMaster.Create(GlobalPM.Instance.PersistenceManager, QBCredential.CompanyCode, cusId, LoggingService.Instance, GlobalPM.Instance.LoggingLevel);
+            customerMaster.DisplayName = StringTools.RemoveSpecialCharacters(customerInfo.CustomerDisplayName, "Customer");
+            customerMaster.Active = true;
+            customerMaster.RtCustomerCode = customerInfo.RtCustomerCode;
+            customerMaster.PrimaryPhone = customerInfo.CustomerPhone;
+            customerMaster.PrimaryEmailAddr = customerInfo.CustomerEmail;
+            customerMaster.GivenName = customerInfo.SyncFirstName;
+            customerMaster.FamilyName = customerInfo.CustomerLastName;
+            customerMaster.CompanyName = customerInfo.CustomerCompany;
+            customerMaster.PostalCode = customerInfo.CustomerZip;
 
             EntityList<Entity> entityList = new EntityList<Entity>();
-            entityList.Add(I_QB_CustomerMaster);
+            entityList.Add(customerMaster);
             return GlobalPM.Instance.PersistenceManager.SaveChanges(entityList);
         }
 
@@ -317,33 +317,33 @@ namespace RT_QBOnlineLink
                 res = res.Replace(" with TxnId=", ",");
 
                 var errStrs = res.Split(',');
-                var new_docNum = errStrs.Length > 0 ? errStrs[0] : string.Empty;
-                var Type = errStrs.Length > 1 ? errStrs[1] : string.Empty;
-                var TxnID = errStrs.Length > 2 ? errStrs[2] : string.Empty;
+                var docNumber = errStrs.Length > 0 ? errStrs[0] : string.Empty;
+                var txnType = errStrs.Length > 1 ? errStrs[1] : string.Empty;
+                var txnId = errStrs.Length > 2 ? errStrs[2] : string.Empty;
 
-                if (!string.IsNullOrWhiteSpace(new_docNum) && !string.IsNullOrWhiteSpace(TxnID))
+                if (!string.IsNullOrWhiteSpace(docNumber) && !string.IsNullOrWhiteSpace(txnId))
                 {
-                    var syncVoucher = QBInvoice.QueryInvoice(TxnID, QBCredentialVM);
-                    if (syncVoucher?.Count > 0)
+                    var invoices = QBInvoice.QueryInvoice(txnId, QBCredentialVM);
+                    if (invoices?.Count > 0)
                     {
-                        var voucher = syncVoucher.FirstOrDefault();
-                        if (voucher != null && voucher.DocNumber.Equals(new_docNum))
+                        var invoice = invoices.FirstOrDefault();
+                        if (invoice != null && invoice.DocNumber.Equals(docNumber))
                         {
                             var Sync = QB_SyncHistory.Create(GlobalPM.Instance.PersistenceManager, QBCredential.CompanyCode, LoggingService.Instance, GlobalPM.Instance.LoggingLevel);
-                            Sync.PkId = new_docNum;
-                            Sync.TxnID = voucher.Id;
-                            Sync.SyncToken = Convert.ToInt32(voucher.SyncToken);
-                            Sync.Type = Type;
-                            decimal.TryParse(voucher.TotalAmt, out decimal TotalAmt);
-                            Sync.SyncAmount = TotalAmt;
+                            Sync.PkId = docNumber;
+                            Sync.TxnID = invoice.Id;
+                            Sync.SyncToken = Convert.ToInt32(invoice.SyncToken);
+                            Sync.Type = txnType;
+                            decimal.TryParse(invoice.TotalAmt, out decimal totalAmt);
+                            Sync.SyncAmount = totalAmt;
                             Sync.StoreName = dr.StoreName;
-                            Sync.CustomerName = voucher.CustomerRef;
+                            Sync.CustomerName = invoice.CustomerRef;
                             Sync.VendorName = string.Empty;
-                            Sync.DocNumber = new_docNum;
-                            DateTime.TryParse(voucher.TxnDate, out DateTime Txndate);
-                            Sync.SyncDate = Txndate;
+                            Sync.DocNumber = docNumber;
+                            DateTime.TryParse(invoice.TxnDate, out DateTime txnDate);
+                            Sync.SyncDate = txnDate;
                             entityList.Add(Sync);
-                            UpdateLastSyncArTime(Txndate);
+                            UpdateLastSyncArTime(txnDate);
                         }
                     }
                 }

@@ -26,8 +26,6 @@ namespace RT_QBOnlineLink
         public void StartArPush()
         {
             String Msg = string.Empty;
-            Int64 dContCode = GlobalPM.Instance.CompanyCode;
-            String dContName = GlobalPM.Instance.CompanyName;
 
             if (QBCredential.SyncFromAppArPush)
             {
@@ -107,14 +105,10 @@ namespace RT_QBOnlineLink
                         {
                             Msg += GetCustomer();
 
-                            var ctr = 0;
-                            var max = customerAr.Count;
                             int aPCount = 0, aPVCount = 0, arInCount = 0, arCMCount = 0;
 
                             foreach (viewQuickBooksCustomerArViewModel dr in customerAr)
                             {
-                                ctr++;
-
                                 SyncArRecord(dr, ref aPCount, ref aPVCount, ref arInCount, ref arCMCount);
                             }
 
@@ -171,7 +165,7 @@ namespace RT_QBOnlineLink
             var Msg = string.Empty;
             try
             {
-                EntityList<Entity> deleteList = new EntityList<Entity>();
+                EntityList<Entity> entitiesToSave = new EntityList<Entity>();
 
                 const string DocType = "Payment";
                 var TrsNo = dr.TransactionNumber;
@@ -191,8 +185,8 @@ namespace RT_QBOnlineLink
                 retData.Clear();
                 ItemInfo.Clear();
 
-                var mgr = new QB_ApiCustomerInfo(dr);
-                var custResult = CheckCustomer(mgr, ref CustomerID);
+                var customerInfo = new QB_ApiCustomerInfo(dr);
+                var custResult = CheckCustomer(customerInfo, ref CustomerID);
                 Msg += custResult.LogString;
 
                 if (!custResult.IsMatch)
@@ -271,7 +265,7 @@ namespace RT_QBOnlineLink
                     qb_SyncHistory.VendorName = string.Empty;
                     qb_SyncHistory.DocNumber = dr.TransactionNumber;
                     qb_SyncHistory.SyncDate = dr.EndDate;
-                    deleteList.Add(qb_SyncHistory);
+                    entitiesToSave.Add(qb_SyncHistory);
 
                     UpdateLastSyncArTime(dr.EndDate);
 
@@ -295,9 +289,9 @@ namespace RT_QBOnlineLink
                     LoggingService.Instance.LogTrace("SyncDailySummary", "Payment RAW REQUEST: " + QBPayment.QBRequest, GlobalPM.Instance.LoggingLevel);
                 }
 
-                if (deleteList.Count > 0)
+                if (entitiesToSave.Count > 0)
                 {
-                    GlobalPM.Instance.PersistenceManager.SaveChanges(deleteList);
+                    GlobalPM.Instance.PersistenceManager.SaveChanges(entitiesToSave);
                 }
 
             }
@@ -317,9 +311,8 @@ namespace RT_QBOnlineLink
             var Msg = string.Empty;
             var DocType = "Payment Void";
             var ParentDocType = "Payment";
-            EntityList<Entity> deleteList = new EntityList<Entity>();
-            var TsNo = dr.TransactionNumber.Replace(" (Void)", "");
-            var TrsNo = dr.TransactionNumber;
+            EntityList<Entity> entitiesToSave = new EntityList<Entity>();
+            var paymentNumber = dr.TransactionNumber.Replace(" (Void)", "");
             try
             {
                 QB_SyncHistory qb_SyncHistory = null;
@@ -327,13 +320,13 @@ namespace RT_QBOnlineLink
                 {
                     QB_SyncHistorySearchDTO dtoSearch = new EntityServices.DTO.QB_SyncHistorySearchDTO(QBCredential.CompanyCode);
                     dtoSearch.Type = ParentDocType;
-                    dtoSearch.PkId = TsNo;
+                    dtoSearch.PkId = paymentNumber;
 
                     qb_SyncHistory = vs.SearchBy(GlobalPM.Instance.PersistenceManager, dtoSearch, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel)?.FirstOrDefault();
 
                     if (qb_SyncHistory == null || qb_SyncHistory.IsNullEntity)
                     {
-                        LoggingService.Instance.LogTrace("SyncDailySummary", DocType + " - Exiting History Item For '" + TsNo + "' Not Found" , GlobalPM.Instance.LoggingLevel);
+                        LoggingService.Instance.LogTrace("SyncDailySummary", DocType + " - Exiting History Item For '" + paymentNumber + "' Not Found" , GlobalPM.Instance.LoggingLevel);
                         return Msg;
                     }
                 }
@@ -342,9 +335,9 @@ namespace RT_QBOnlineLink
                 {
                     LoggingService.Instance.LogTrace("SyncDailySummary", DocType + " - History Item For '" + dr.TransactionNumber + "' Found", GlobalPM.Instance.LoggingLevel);
 
-                    var mgr = new QB_ApiCustomerInfo(dr);
+                    var customerInfo = new QB_ApiCustomerInfo(dr);
 
-                    var custResult = CheckCustomer(mgr, ref CustomerID);
+                    var custResult = CheckCustomer(customerInfo, ref CustomerID);
 
                     if (!custResult.IsMatch)
                     {
@@ -366,21 +359,21 @@ namespace RT_QBOnlineLink
                     {
                         var aTrxId = qb_SyncHistory.TxnID;
 
-                        var invoice = QBCls.QBPayment.QueryPayment("'" + aTrxId + "'", QBCredentialVM);
+                        var payments = QBCls.QBPayment.QueryPayment("'" + aTrxId + "'", QBCredentialVM);
 
-                        if (invoice != null && invoice.Count > 0)
+                        if (payments != null && payments.Count > 0)
                         {
                             LoggingService.Instance.LogTrace("SyncDailySummary", DocType + " - QB Query Success", GlobalPM.Instance.LoggingLevel);
 
-                            var inv = invoice[0];
-                            if (inv != null)
+                            var payment = payments[0];
+                            if (payment != null)
                             {
                                 LoggingService.Instance.LogTrace("SyncDailySummary", DocType + " - QB Invoice Identified", GlobalPM.Instance.LoggingLevel);
-                                var txnId = inv.Id;
+                                var txnId = payment.Id;
                               
                                 retData.Clear();
                                 retData.Add("TxnId", txnId);
-                                retData.Add("SyncToken", inv.SyncToken);
+                                retData.Add("SyncToken", payment.SyncToken);
                                 retData.Add("CustomerRefID", CustomerID);
                                 retData.Add("TotalAmt", decimal.Zero.ToString());
                                 var r = QBCls.QBPayment.Void_Payment(retData, ref TxnID, ref SyncToken, QBCredentialVM);
@@ -398,7 +391,7 @@ namespace RT_QBOnlineLink
                                     qb_SyncHistory.VendorName = string.Empty;
                                     qb_SyncHistory.DocNumber = dr.TransactionNumber;
                                     qb_SyncHistory.SyncDate = dr.EndDate;
-                                    deleteList.Add(qb_SyncHistory);
+                                    entitiesToSave.Add(qb_SyncHistory);
 
                                     LoggingService.Instance.LogTrace("SyncDailySummary", DocType + " - Resync Compelte" , GlobalPM.Instance.LoggingLevel);  
 
@@ -433,7 +426,7 @@ namespace RT_QBOnlineLink
                     LoggingService.Instance.LogTrace("SyncDailySummary", DocType + " - Exiting History Item For '" + dr.TransactionNumber + "' Not Found" , GlobalPM.Instance.LoggingLevel);
                 }
 
-                if (deleteList.Count > 0)
+                if (entitiesToSave.Count > 0)
                 {
                     GlobalPM.Instance.PersistenceManager.SaveChanges();
                 }

@@ -35,7 +35,6 @@ namespace RT_QBOnlineLink
                 }
                 else
                 {
-                    SaveResult saveRes;
                     var customerDisplayName = StringTools.RemoveSpecialCharacters(customerInfo.CustomerDisplayName, "Customer");
                     if (_rawQbCustomers != null)
                     {
@@ -43,7 +42,7 @@ namespace RT_QBOnlineLink
                         if (Customer != null)
                         {
                             CusID = Customer.Id;
-                            saveRes = AddCustomerToRt(customerInfo, CusID);
+                            AddCustomerToRt(customerInfo, CusID);
                             result.IsMatch = true;
                         }
                         else
@@ -52,7 +51,7 @@ namespace RT_QBOnlineLink
                             if (Customer != null)
                             {
                                 CusID = Customer.Id;
-                                saveRes = AddCustomerToRt(customerInfo, CusID);
+                                AddCustomerToRt(customerInfo, CusID);
                                 result.IsMatch = true;
                             }
                             else
@@ -61,7 +60,7 @@ namespace RT_QBOnlineLink
                                 if (Customer != null)
                                 {
                                     CusID = Customer.Id;
-                                    saveRes = AddCustomerToRt(customerInfo, CusID);
+                                    AddCustomerToRt(customerInfo, CusID);
                                     result.IsMatch = true;
                                 }
                                 else
@@ -71,7 +70,7 @@ namespace RT_QBOnlineLink
                                     if (Customer != null)
                                     {
                                         CusID = Customer.Id;
-                                        saveRes = AddCustomerToRt(customerInfo, CusID);
+                                        AddCustomerToRt(customerInfo, CusID);
                                         result.IsMatch = true;
                                     }
                                     else
@@ -80,7 +79,7 @@ namespace RT_QBOnlineLink
                                         if (Customer != null)
                                         {
                                             CusID = Customer.Id;
-                                            saveRes = AddCustomerToRt(customerInfo, CusID);
+                                            AddCustomerToRt(customerInfo, CusID);
                                             result.IsMatch = true;
                                         }
                                         else
@@ -89,7 +88,7 @@ namespace RT_QBOnlineLink
                                             if (Customer != null)
                                             {
                                                 CusID = Customer.Id;
-                                                saveRes = AddCustomerToRt(customerInfo, CusID);
+                                                AddCustomerToRt(customerInfo, CusID);
                                                 result.IsMatch = true;
                                             }
                                             else
@@ -187,7 +186,6 @@ namespace RT_QBOnlineLink
         public string FindCustomerLocal(HelperClass.QB_ApiCustomerInfo customerInfo)
         {
             var result = string.Empty;
-            var loggingLevel = GlobalPM.Instance.LoggingLevel;
             string Log = "Filter Customer:";
             try
             {

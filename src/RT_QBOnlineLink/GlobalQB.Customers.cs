@@ -26,8 +26,6 @@ namespace RT_QBOnlineLink
         {
             string result = string.Empty;
 
-            string loggingLevel = GlobalPM.Instance.LoggingLevel;
-
             try
             {
                 EntityList<IdeaBlade.Persistence.Entity> QBCustomersToSave = new EntityList<IdeaBlade.Persistence.Entity>();
@@ -38,8 +36,8 @@ namespace RT_QBOnlineLink
                 using (var service = new QB_CustomerMasterService())
                 {
                     //remove all customers in local cache....
-                    var tempQuery = new RdbQuery(typeof(QB_CustomerMaster));
-                    var cachedCustomers = service.ToEntityList(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, tempQuery, QueryStrategy.CacheOnly, GlobalPM.Instance.LoggingLevel);
+                    var cacheQuery = new RdbQuery(typeof(QB_CustomerMaster));
+                    var cachedCustomers = service.ToEntityList(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, cacheQuery, QueryStrategy.CacheOnly, GlobalPM.Instance.LoggingLevel);
                     GlobalPM.Instance.PersistenceManager.RemoveEntities(cachedCustomers);
 
                     var fullQuery = new RdbQuery(typeof(QB_CustomerMaster));
@@ -67,9 +65,9 @@ namespace RT_QBOnlineLink
                 _rawQbCustomers = oldQbCustomers?.ToList() ?? new List<QBCls.Models.Customer>();
                 foreach (var item in newQbCustomers)
                 {
-                    QBCls.Models.Customer temp = _rawQbCustomers.FirstOrDefault(f => f.Id.Equals(item.Id));
-                    if (temp != null)
-                        _rawQbCustomers.Remove(temp);
+                    QBCls.Models.Customer cachedCustomer = _rawQbCustomers.FirstOrDefault(f => f.Id.Equals(item.Id));
+                    if (cachedCustomer != null)
+                        _rawQbCustomers.Remove(cachedCustomer);
                     _rawQbCustomers.Add(item);
 
                     int quickbookId;
@@ -147,14 +145,14 @@ namespace RT_QBOnlineLink
             try
             {
                 decimal Amount = 0;
-                string startTime = "NON";
+                string taxCode = "NON";
 
                 if (dr.ArCharges != null && dr.ArCharges != 0)
                 {
                     Amount = Math.Abs((decimal)dr.ArCharges);
                 }
 
-                ItemInfos.Append(qbItemId + "==1=" + Amount.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", "") + "=" + startTime);
+                ItemInfos.Append(qbItemId + "==1=" + Amount.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", "") + "=" + taxCode);
                 result.IsMatch = true;
             }
             catch (Exception ex)
@@ -177,7 +175,7 @@ namespace RT_QBOnlineLink
             try
             {
                 decimal Amount = 0;
-                string startTime = "NON";
+                string taxCode = "NON";
                 string roundedAmountStr;
 
                 //round to 2decimal and get rid of any extra decimal places
@@ -196,7 +194,7 @@ namespace RT_QBOnlineLink
                     roundedAmountStr = "-" + roundedAmountStr;
                 }
 
-                ItemInfos.Append(qbItemId + "==1=" + roundedAmountStr + "=" + startTime);
+                ItemInfos.Append(qbItemId + "==1=" + roundedAmountStr + "=" + taxCode);
 
                 result.IsMatch = true;
             }
@@ -216,8 +214,6 @@ namespace RT_QBOnlineLink
         public List<QB_CustomerMasterViewModel> LoadQBCustomersFull()
         {
             List<QB_CustomerMasterViewModel> existingCustomers = new List<QB_CustomerMasterViewModel>();
-            string loggingLevel = GlobalPM.Instance.LoggingLevel;
-
             try
             {
                 EntityList<IdeaBlade.Persistence.Entity> QBCustomersToSave = new EntityList<IdeaBlade.Persistence.Entity>();
@@ -231,17 +227,17 @@ namespace RT_QBOnlineLink
                         PagesShouldOverlap = true,
                     };
 
-                    EntityList<QB_CustomerMaster> existingCustomerList2 = new EntityList<QB_CustomerMaster>();
-                    existingCustomerList2.AddRange(service.ToEntityListPaged(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, pagedQuery, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel));
+                    EntityList<QB_CustomerMaster> existingCustomerList = new EntityList<QB_CustomerMaster>();
+                    existingCustomerList.AddRange(service.ToEntityListPaged(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, pagedQuery, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel));
 
                     LoggingService.Instance.LogTrace("SyncDailySummary",
-                                            string.Format("Load Existing Customers, Raw Entity Count: {0}", existingCustomerList2?.Count ?? -1), GlobalPM.Instance.LoggingLevel);
+                                            string.Format("Load Existing Customers, Raw Entity Count: {0}", existingCustomerList?.Count ?? -1), GlobalPM.Instance.LoggingLevel);
 
-                    QBCustomer_DuplicateCleanup(ref existingCustomerList2);
+                    QBCustomer_DuplicateCleanup(ref existingCustomerList);
 
-                    if (existingCustomerList2?.Count > 0)
+                    if (existingCustomerList?.Count > 0)
                     {
-                        foreach (QB_CustomerMaster customer in existingCustomerList2)
+                        foreach (QB_CustomerMaster customer in existingCustomerList)
                         {
                             customer.GivenName = customer.GivenName?.Replace("&amp;", "&").Replace("amp;", "") ?? string.Empty;
                             customer.FamilyName = customer.FamilyName?.Replace("&amp;", "&").Replace("amp;", "") ?? string.Empty;
@@ -292,20 +288,20 @@ namespace RT_QBOnlineLink
             {
                 int deleteCnt = 0;
                 var duplicates = customers.GroupBy(g => g.QuickBookId).Where(w => w.Count() > 1);
-                List<QB_CustomerMaster> temp = new List<QB_CustomerMaster>();
+                List<QB_CustomerMaster> duplicatesToDelete = new List<QB_CustomerMaster>();
                 foreach(var grp in duplicates)
                 {
                     var subList = grp.ToList();
                     subList.RemoveAt(0);
-                    temp.AddRange(subList);
+                    duplicatesToDelete.AddRange(subList);
                 }
-                while (temp.Count > 0)
+                while (duplicatesToDelete.Count > 0)
                 {
                     //for access remove then call to delete...do not add 
-                    QB_CustomerMaster temp2 = temp[0];
-                    temp.RemoveAt(0);
-                    customers.Remove(temp2);
-                    temp2.Delete();
+                    QB_CustomerMaster duplicate = duplicatesToDelete[0];
+                    duplicatesToDelete.RemoveAt(0);
+                    customers.Remove(duplicate);
+                    duplicate.Delete();
                     deleteCnt++;
                 }
                 if(deleteCnt > 0)

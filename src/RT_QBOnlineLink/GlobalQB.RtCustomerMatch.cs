@@ -15,7 +15,7 @@ namespace RT_QBOnlineLink {
         {
             try
             {
-                RtCustomerMappingViewModel qbCustomerNew = null;
+                RtCustomerMappingViewModel rtCustomer = null;
 
                 var qbOther = qbCustomer.Other;
                 var qbCompanyName = qbCustomer.CompanyName;
@@ -26,75 +26,75 @@ namespace RT_QBOnlineLink {
 
                 if (!string.IsNullOrWhiteSpace(qbOther))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f => f.CustomerId.IsEqual(qbOther));
+                    rtCustomer = _rtCustomers.FirstOrDefault(f => f.CustomerId.IsEqual(qbOther));
                 }
 
-                if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbCompanyName) && !string.IsNullOrWhiteSpace(qbPrimaryPhone) &&
+                if (rtCustomer == null && !string.IsNullOrWhiteSpace(qbCompanyName) && !string.IsNullOrWhiteSpace(qbPrimaryPhone) &&
                     !string.IsNullOrWhiteSpace(qbPrimaryEmail) && !string.IsNullOrWhiteSpace(qbPostalCode))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f =>
+                    rtCustomer = _rtCustomers.FirstOrDefault(f =>
                         f.CustomerCompany.IsEqual(qbCompanyName) && StringTools.AlphaNumOnly(f.Phone).Replace(" ", "").Equals(qbPrimaryPhone) &&
                         f.Email.IsEqual(qbPrimaryEmail) && f.PrimaryZip.IsEqual(qbPostalCode));
                 }
 
-                if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbCompanyName) && !string.IsNullOrWhiteSpace(qbPrimaryEmail) &&
+                if (rtCustomer == null && !string.IsNullOrWhiteSpace(qbCompanyName) && !string.IsNullOrWhiteSpace(qbPrimaryEmail) &&
                     !string.IsNullOrWhiteSpace(qbPostalCode))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f =>
+                    rtCustomer = _rtCustomers.FirstOrDefault(f =>
                         f.CustomerCompany.IsEqual(qbCompanyName) && f.Email.IsEqual(qbPrimaryEmail) && f.PrimaryZip.IsEqual(qbPostalCode));
                 }
 
-                if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbCompanyName) && !string.IsNullOrWhiteSpace(qbPrimaryEmail))
+                if (rtCustomer == null && !string.IsNullOrWhiteSpace(qbCompanyName) && !string.IsNullOrWhiteSpace(qbPrimaryEmail))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f => f.CustomerCompany.IsEqual(qbCompanyName) && f.Email.IsEqual(qbPrimaryEmail));
+                    rtCustomer = _rtCustomers.FirstOrDefault(f => f.CustomerCompany.IsEqual(qbCompanyName) && f.Email.IsEqual(qbPrimaryEmail));
                 }
 
-                if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbPrimaryEmail))
+                if (rtCustomer == null && !string.IsNullOrWhiteSpace(qbPrimaryEmail))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f => f.Email.IsEqual(qbPrimaryEmail));
+                    rtCustomer = _rtCustomers.FirstOrDefault(f => f.Email.IsEqual(qbPrimaryEmail));
                 }
 
-                if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbCompanyName) && !string.IsNullOrWhiteSpace(qbPrimaryPhone) &&
+                if (rtCustomer == null && !string.IsNullOrWhiteSpace(qbCompanyName) && !string.IsNullOrWhiteSpace(qbPrimaryPhone) &&
                     !string.IsNullOrWhiteSpace(qbPostalCode))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f =>
+                    rtCustomer = _rtCustomers.FirstOrDefault(f =>
                         f.CustomerCompany.IsEqual(qbCompanyName) && StringTools.AlphaNumOnly(f.Phone).Replace(" ", "").Equals(qbPrimaryPhone) &&
                         f.PrimaryZip.IsEqual(qbPostalCode));
                 }
 
-                if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbDisplayName) && !string.IsNullOrWhiteSpace(qbPrimaryPhone) &&
+                if (rtCustomer == null && !string.IsNullOrWhiteSpace(qbDisplayName) && !string.IsNullOrWhiteSpace(qbPrimaryPhone) &&
                     !string.IsNullOrWhiteSpace(qbPostalCode))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f =>
+                    rtCustomer = _rtCustomers.FirstOrDefault(f =>
                         (!string.IsNullOrWhiteSpace(f.FirstName.Trim().ToLower()) || !string.IsNullOrWhiteSpace(f.LastName.Trim().ToLower())) &&
                         (qbDisplayName.Trim().ToLower().Contains(f.FirstName.Trim().ToLower()) && qbDisplayName.Trim().ToLower().Contains(f.LastName.Trim().ToLower()) &&
                         StringTools.AlphaNumOnly(f.Phone).Replace(" ", "").Equals(qbPrimaryPhone)) && f.PrimaryZip.IsEqual(qbPostalCode));
 
                     // If couldn't match the first and last name with phone and postal code, try without postal code
-                    if (qbCustomerNew == null)
-                        qbCustomerNew = _rtCustomers.FirstOrDefault(f =>
+                    if (rtCustomer == null)
+                        rtCustomer = _rtCustomers.FirstOrDefault(f =>
                             (!string.IsNullOrWhiteSpace(f.FirstName.Trim().ToLower()) || !string.IsNullOrWhiteSpace(f.LastName.Trim().ToLower())) &&
                             (qbDisplayName.Trim().ToLower().Contains(f.FirstName.Trim().ToLower()) && qbDisplayName.Trim().ToLower().Contains(f.LastName.Trim().ToLower()) &&
                             StringTools.AlphaNumOnly(f.Phone).Replace(" ", "").Equals(qbPrimaryPhone)));
                 }
 
-                if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbPrimaryPhone))
+                if (rtCustomer == null && !string.IsNullOrWhiteSpace(qbPrimaryPhone))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f => StringTools.AlphaNumOnly(f.Phone).Replace(" ", "").Equals(qbPrimaryPhone));
+                    rtCustomer = _rtCustomers.FirstOrDefault(f => StringTools.AlphaNumOnly(f.Phone).Replace(" ", "").Equals(qbPrimaryPhone));
                 }
 
-                if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbDisplayName))
+                if (rtCustomer == null && !string.IsNullOrWhiteSpace(qbDisplayName))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f => f.CustomerQbDisplayName.IsEqual(qbDisplayName));
+                    rtCustomer = _rtCustomers.FirstOrDefault(f => f.CustomerQbDisplayName.IsEqual(qbDisplayName));
                 }
 
-                if (qbCustomerNew == null && !string.IsNullOrWhiteSpace(qbCompanyName))
+                if (rtCustomer == null && !string.IsNullOrWhiteSpace(qbCompanyName))
                 {
-                    qbCustomerNew = _rtCustomers.FirstOrDefault(f => f.CustomerCompany.IsEqual(qbCompanyName));
+                    rtCustomer = _rtCustomers.FirstOrDefault(f => f.CustomerCompany.IsEqual(qbCompanyName));
                 }
 
-                if (qbCustomerNew != null)
-                    return qbCustomerNew.CustomerCode;
+                if (rtCustomer != null)
+                    return rtCustomer.CustomerCode;
             }
             catch (Exception ex)
             {
