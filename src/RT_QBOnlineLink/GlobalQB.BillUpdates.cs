@@ -25,7 +25,6 @@ namespace RT_QBOnlineLink
         private void SyncBill_Update(viewQuickBooksReceivingViewModel dr)
         {
             string MsgStr = "Sync Bill Update";
-            string lstr = "Start new loop";
 
             // Found Sync Item
             QB_SyncHistoryViewModel syncItem = null;
@@ -54,7 +53,6 @@ namespace RT_QBOnlineLink
 
                 if (match != null && !match.IsNullEntity && syncItem != null)
                 {
-                    string syncToken = string.Empty;
                     string billId = string.Empty;
                     string billSyncToken = string.Empty;
                     string vendRefID = string.Empty;
@@ -152,8 +150,6 @@ namespace RT_QBOnlineLink
 
         private void SyncBillCredit_Update(viewQuickBooksReceivingViewModel dr)
         {
-            string lstr = "Start new loop";
-
             // Found Sync Item
             QB_SyncHistoryViewModel syncItem = null;
             EntityList<Entity> entsToSave = new EntityList<Entity>();
@@ -184,7 +180,6 @@ namespace RT_QBOnlineLink
                     string billId = string.Empty;
                     string billSyncToken = string.Empty;
                     string vendRefID = string.Empty;
-                    string vendRefName = string.Empty;
                     string txnLineID = string.Empty;
                     string newTxnID = string.Empty;
                     string txnLineIDFound = string.Empty;
@@ -315,9 +310,9 @@ namespace RT_QBOnlineLink
                     retData.Clear();
                     retData.Add("DisplayName", StringTools.RemoveSpecialCharacters(Vendor, "Vendor"));
 
-                    string query_result = QBVendor.Create_Vendor(retData, ref CusID, QBCredentialVM);
+                    string createResult = QBVendor.Create_Vendor(retData, ref CusID, QBCredentialVM);
 
-                    if (query_result == "Find Vendor" && CusID != "")
+                    if (createResult == "Find Vendor" && CusID != "")
                     {
                         int.TryParse(CusID, out var qbIdInt);
                         var newVendor = QB_VendorMaster.Create(GlobalPM.Instance.PersistenceManager, QBCredential.CompanyCode, qbIdInt, LoggingService.Instance, GlobalPM.Instance.LoggingLevel);
@@ -328,7 +323,7 @@ namespace RT_QBOnlineLink
                     }
                     else
                     {
-                        result.ErrorMsg = "Vendor not created. Response: " + query_result;
+                        result.ErrorMsg = "Vendor not created. Response: " + createResult;
                     }
                 }
             }

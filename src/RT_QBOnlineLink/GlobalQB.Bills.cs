@@ -152,7 +152,7 @@ namespace RT_QBOnlineLink
                 logString += res1.LogString;
                 if (!res1.IsMatch)
                 {
-                    QBErrorInfo ex = new QBErrorInfo("Vendor Error: " + res1.ErrorMsg)
+                    QBErrorInfo errorInfo = new QBErrorInfo("Vendor Error: " + res1.ErrorMsg)
                     {
                         CompanyCode = GlobalPM.Instance.CompanyCode,
                         PkId = dr.Id.ToString(),
@@ -162,7 +162,7 @@ namespace RT_QBOnlineLink
                         DocNumber = dr.ReceivingNum,
                         VendorName = dr.Vendor
                     };
-                    QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, ex);
+                    QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, errorInfo);
                     strLog += $"{Environment.NewLine}Bill Sync - Bill {dr.ReceivingNum} Vendor Error: {res1.ErrorMsg}";
                     cVendFail++;
                 }
@@ -172,7 +172,7 @@ namespace RT_QBOnlineLink
                     logString += res2.LogString;
                     if (!res2.IsMatch)
                     {
-                        QBErrorInfo ex = new QBErrorInfo("Item Error: " + res2.ErrorMsg)
+                        QBErrorInfo errorInfo = new QBErrorInfo("Item Error: " + res2.ErrorMsg)
                         {
                             CompanyCode = GlobalPM.Instance.CompanyCode,
                             PkId = dr.Id.ToString(),
@@ -182,7 +182,7 @@ namespace RT_QBOnlineLink
                             DocNumber = dr.ReceivingNum,
                             VendorName = dr.Vendor
                         };
-                        QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, ex);
+                        QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, errorInfo);
                         strLog += $"{Environment.NewLine}Bill Sync - Bill {dr.ReceivingNum} Item Error: {res2.ErrorMsg}";
                         cItemFail++;
                     }
@@ -218,7 +218,7 @@ namespace RT_QBOnlineLink
                         }
                         else
                         {
-                            QBErrorInfo ex = new QBErrorInfo("Sync Error: " + syncRes)
+                            QBErrorInfo errorInfo = new QBErrorInfo("Sync Error: " + syncRes)
                             {
                                 CompanyCode = GlobalPM.Instance.CompanyCode,
                                 PkId = dr.Id.ToString(),
@@ -228,7 +228,7 @@ namespace RT_QBOnlineLink
                                 DocNumber = dr.ReceivingNum,
                                 VendorName = dr.Vendor
                             };
-                            QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, ex);
+                            QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, errorInfo);
                             strLog += $"{Environment.NewLine}Bill Sync - Bill {dr.ReceivingNum} Sync Error: {syncRes}";
                             cSyncFail++;
                         }
@@ -253,8 +253,8 @@ namespace RT_QBOnlineLink
                 QB_SyncHistorySearchDTO searchDTO = new QB_SyncHistorySearchDTO(QBCredential.CompanyCode);
                 searchDTO.Type = "Bill";
                 searchDTO.PkId = dr.Id.ToString();
-                EntityList<QB_SyncHistory> bid = svc.SearchBy(GlobalPM.Instance.PersistenceManager, searchDTO, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
-                if (bid != null && bid.Any())
+                EntityList<QB_SyncHistory> syncHistEList = svc.SearchBy(GlobalPM.Instance.PersistenceManager, searchDTO, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                if (syncHistEList != null && syncHistEList.Any())
                 {
                     cExisting++;
                     alreadySynced = true;
@@ -268,7 +268,7 @@ namespace RT_QBOnlineLink
                 logString += res1.LogString;
                 if (!res1.IsMatch)
                 {
-                    QBErrorInfo ex = new QBErrorInfo("Vendor Error: " + res1.ErrorMsg)
+                    QBErrorInfo errorInfo = new QBErrorInfo("Vendor Error: " + res1.ErrorMsg)
                     {
                         CompanyCode = GlobalPM.Instance.CompanyCode,
                         PkId = dr.Id.ToString(),
@@ -278,7 +278,7 @@ namespace RT_QBOnlineLink
                         DocNumber = dr.ReceivingNum,
                         VendorName = dr.Vendor
                     };
-                    QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, ex);
+                    QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, errorInfo);
                     QB_ErrorLog errDr = QB_ErrorLog.Create(GlobalPM.Instance.PersistenceManager, QBCredential.CompanyCode, LoggingService.Instance, GlobalPM.Instance.LoggingLevel);
                     errDr.PkId = dr.Id.ToString();
                     errDr.Operation = "Bill";
@@ -298,7 +298,7 @@ namespace RT_QBOnlineLink
                     logString += res2.LogString;
                     if (!res2.IsMatch)
                     {
-                        QBErrorInfo ex = new QBErrorInfo("Item Error: " + res2.ErrorMsg)
+                        QBErrorInfo errorInfo = new QBErrorInfo("Item Error: " + res2.ErrorMsg)
                         {
                             CompanyCode = GlobalPM.Instance.CompanyCode,
                             PkId = dr.Id.ToString(),
@@ -308,7 +308,7 @@ namespace RT_QBOnlineLink
                             DocNumber = dr.ReceivingNum,
                             VendorName = dr.Vendor
                         };
-                        QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, ex);
+                        QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, errorInfo);
                         LoggingService.Instance.LogTrace("SyncBill", $"BillCredit Sync - Bill {dr.ReceivingNum} Item Error: {res2.ErrorMsg}", GlobalPM.Instance.LoggingLevel);
                         cItemFail++;
                     }
@@ -342,7 +342,7 @@ namespace RT_QBOnlineLink
                         }
                         else
                         {
-                            QBErrorInfo ex = new QBErrorInfo("Sync Error: " + syncRes)
+                            QBErrorInfo errorInfo = new QBErrorInfo("Sync Error: " + syncRes)
                             {
                                 CompanyCode = GlobalPM.Instance.CompanyCode,
                                 PkId = dr.Id.ToString(),
@@ -352,7 +352,7 @@ namespace RT_QBOnlineLink
                                 DocNumber = dr.ReceivingNum,
                                 VendorName = dr.Vendor
                             };
-                            QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, ex);
+                            QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, errorInfo);
                             LoggingService.Instance.LogTrace("SyncBill", $"BillCredit Sync - Bill {dr.ReceivingNum} Sync Error: {syncRes}", GlobalPM.Instance.LoggingLevel);
                             cSyncFail++;
                         }

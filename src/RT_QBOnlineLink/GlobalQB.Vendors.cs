@@ -22,7 +22,7 @@ namespace RT_QBOnlineLink
             var sRtn = string.Empty;
             try
             {
-                var noSaveEntityList = new EntityList<Entity>();
+                var entitiesToSave = new EntityList<Entity>();
                 var item = new Vendor { MetaData = new ModificationMetaData() };
                 var qb_vendors = new EntityList<QB_VendorMaster>();
                 var qb_vendorViewModels = new List<QB_VendorMasterViewModel>();
@@ -69,7 +69,7 @@ namespace RT_QBOnlineLink
                         qbModel.PostalCode = rtnItem.BillAddr != null ? rtnItem.BillAddr.PostalCode : string.Empty;
                         qbModel.Active = rtnItem.Active;
 
-                        noSaveEntityList.Add(qbModel);
+                        entitiesToSave.Add(qbModel);
                         qb_vendors.Add(qbModel);
                     }
                     else
@@ -94,13 +94,13 @@ namespace RT_QBOnlineLink
                         qb_vendor.PostalCode = rtnItem.BillAddr != null ? rtnItem.BillAddr.PostalCode : string.Empty;
                         qb_vendor.Active = rtnItem.Active;
 
-                        noSaveEntityList.Add(qb_vendor);
+                        entitiesToSave.Add(qb_vendor);
                     }
                 }
 
-                if (noSaveEntityList.Count > 0)
+                if (entitiesToSave.Count > 0)
                 {
-                    GlobalPM.Instance.PersistenceManager.SaveChanges(noSaveEntityList);
+                    GlobalPM.Instance.PersistenceManager.SaveChanges(entitiesToSave);
                     sRtn = sRtn + Environment.NewLine + "QB New Vendors Saved.";
                 }
             }
@@ -125,8 +125,7 @@ namespace RT_QBOnlineLink
 
             try
             {
-                decimal rmCost;
-                rmCost = 0;
+                decimal rmCost = 0;
                 string acctRef = "";
                 if (dr.TotalCost != null && dr.TotalCost != 0)
                 {
@@ -159,9 +158,7 @@ namespace RT_QBOnlineLink
             if (!newTime.HasValue) return;
 
             var currBillTime = QBCredential.LastSyncBillTime ?? DateTime.MinValue;
-            var newBillTime = newTime;
-
-            if (currBillTime < newBillTime)
+            if (currBillTime < newTime)
                 QBCredential.LastSyncBillTime = newTime;
         }
 
