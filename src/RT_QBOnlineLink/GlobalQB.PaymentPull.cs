@@ -24,7 +24,7 @@ namespace RT_QBOnlineLink
             {
                 try
                 {
-                    var qbPayments = new Payment();
+                    var metaPayment = new Payment();
 
                     if (QBCredential.SyncPayments)
                     {
@@ -32,7 +32,7 @@ namespace RT_QBOnlineLink
 
                         var lastPaymentTime = QBCredential.LastPaymentTime ?? DateTime.Today.AddDays(-5);
 
-                        var payList = QBPayment.Get_Payment(qbPayments, QBCredentialVM, lastPaymentTime);
+                        var payList = QBPayment.Get_Payment(metaPayment, QBCredentialVM, lastPaymentTime);
 
                         results += $"{Environment.NewLine}Retrieved {payList?.Count ?? 0} Payments. " +
                             $"Call Status: {QBPayment.CallStatus}.";
@@ -83,11 +83,11 @@ namespace RT_QBOnlineLink
 
                             var rdbQuery = new RdbQuery(typeof(viewCustomerPrimaryDetail));
   
-                            var rtCustomersVM = service.ToEntityList(GlobalPM.Instance.PersistenceManager, 
+                            var customerDetails = service.ToEntityList(GlobalPM.Instance.PersistenceManager, 
                                 LoggingService.Instance, rdbQuery, GlobalPM.Instance.GetQueryStrategy(), 
                                 GlobalPM.Instance.LoggingLevel);
 
-                            foreach (var rt in rtCustomersVM)
+                            foreach (var rt in customerDetails)
                             {
                                 _rtCustomers.Add(new RtCustomerMappingViewModel(rt));
                             }                            
@@ -125,11 +125,11 @@ namespace RT_QBOnlineLink
 
                             rdbQuery.AddClause(EmployeeDataRow.UserNameEntityColumn, EntityQueryOp.EQ, "rtadmin");
 
-                            var payActive = service.ToEntityList(GlobalPM.Instance.PersistenceManager,
+                            var employees = service.ToEntityList(GlobalPM.Instance.PersistenceManager,
                                 LoggingService.Instance, rdbQuery,
                                 GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
 
-                            var rtEmp = payActive?.FirstOrDefault();
+                            var rtEmp = employees?.FirstOrDefault();
 
                             if (rtEmp != null && !rtEmp.IsNullEntity)
                             {
@@ -163,11 +163,11 @@ namespace RT_QBOnlineLink
 
                             rdbQuery.AddClause(WorkstationDataRow.InvGroupIdEntityColumn, EntityQueryOp.EQ, invGroupId);
 
-                            var workStation = service.ToEntityList(GlobalPM.Instance.PersistenceManager, 
+                            var workstations = service.ToEntityList(GlobalPM.Instance.PersistenceManager, 
                                 LoggingService.Instance, rdbQuery, GlobalPM.Instance.GetQueryStrategy(), 
                                 GlobalPM.Instance.LoggingLevel);
 
-                            var workstation = workStation?.FirstOrDefault();
+                            var workstation = workstations?.FirstOrDefault();
 
                             if (workstation != null && !workstation.IsNullEntity)
                             {
@@ -303,7 +303,7 @@ namespace RT_QBOnlineLink
                                                     arAudit.CustomerCode = rtCustomer.CustomerCode;
                                                     arAudit.TransactionId = null;
                                                     arAudit.LocalTimeStamp = DateTime.Now;
-                                                    arAudit.NonTransTypeId = 1;
+                                                    arAudit.NonTransTypeId = (int)ArNonTransTypeEnum.Payment;
 
                                                     rtCustomer.ARBalance = arAudit.ResultingBalance;
 
@@ -348,15 +348,15 @@ namespace RT_QBOnlineLink
 
                                                     qbCustomerRec.RtCustomerCode = matchRtCustomerCode;
 
-                                                    var qbMasterList = _qbCustomers.FirstOrDefault(t => t.Id == qbCustomerRec.Id);
+                                                    var qbMaster = _qbCustomers.FirstOrDefault(t => t.Id == qbCustomerRec.Id);
 
-                                                    if (qbMasterList != null && !qbMasterList.IsNullEntity)
+                                                    if (qbMaster != null && !qbMaster.IsNullEntity)
                                                     {
-                                                        qbMasterList.RtCustomerCode = matchRtCustomerCode;
+                                                        qbMaster.RtCustomerCode = matchRtCustomerCode;
 
-                                                        if (!saveQueue.Contains(qbMasterList))
+                                                        if (!saveQueue.Contains(qbMaster))
                                                         {
-                                                            saveQueue.Add(qbMasterList);
+                                                            saveQueue.Add(qbMaster);
                                                         }
                                                     }
 

@@ -27,24 +27,23 @@ namespace RT_QBOnlineLink
     {
         public void GetUnpaidInvoices()
         {
-            string tssmsg = String.Empty;
+            string logMessage = String.Empty;
             if (!QBCredential.SyncFromAppUnpaidInvoice)
             {
-                LoggingService.Instance.LogTrace("SyncUnpaidInvoice", tssmsg, GlobalPM.Instance.LoggingLevel);
+                LoggingService.Instance.LogTrace("SyncUnpaidInvoice", logMessage, GlobalPM.Instance.LoggingLevel);
                 return;
             }
 
             try
             {
-                Invoice qBInvoice = new Invoice();
-                DateTime myDate = QBCredential.LastUnpaidInvoiceTime ?? DateTime.Today;
+                DateTime updatedSince = QBCredential.LastUnpaidInvoiceTime ?? DateTime.Today;
 
                 Stopwatch stopWatchTime = Stopwatch.StartNew();
-                var retTimeEvents = QBInvoice.Get_Invoice(myDate, QBCredentialVM);
+                var unpaidInvoices = QBInvoice.Get_Invoice(updatedSince, QBCredentialVM);
                 stopWatchTime.Stop();
-                LoggingService.Instance.LogTrace("SyncUnpaidInvoice", $"Unpaid Invoices - Retrieved {retTimeEvents?.Count ?? 0} Unpaid Invoices. Since '{myDate}'. Time Taken: {stopWatchTime.Elapsed.TotalMilliseconds}ms", GlobalPM.Instance.LoggingLevel);
+                LoggingService.Instance.LogTrace("SyncUnpaidInvoice", $"Unpaid Invoices - Retrieved {unpaidInvoices?.Count ?? 0} Unpaid Invoices. Since '{updatedSince}'. Time Taken: {stopWatchTime.Elapsed.TotalMilliseconds}ms", GlobalPM.Instance.LoggingLevel);
 
-                EntityList<Entity> listSaveTimeSheets = new EntityList<Entity>();
+                EntityList<Entity> entitiesToSave = new EntityList<Entity>();
 
                 EntityList<Customer> lsCustomers = new EntityList<Customer>();
 
@@ -63,11 +62,11 @@ namespace RT_QBOnlineLink
                 {
                     IRdbQuery RdbQryQBCust = new RdbQuery(typeof(QB_CustomerMaster));
 
-                    EntityList<QB_CustomerMaster> lsQbCustomers = qbCustomerMasterService.ToEntityList(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, RdbQryQBCust, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                    EntityList<QB_CustomerMaster> qbCustomerEntities = qbCustomerMasterService.ToEntityList(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, RdbQryQBCust, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
 
-                    if (lsQbCustomers?.Count > 0)
+                    if (qbCustomerEntities?.Count > 0)
                     {
-                        foreach (var itemQBCustomer in lsQbCustomers)
+                        foreach (var itemQBCustomer in qbCustomerEntities)
                         {
                             QB_CustomerMasterViewModel qb_CustomerMasterViewModel = new QB_CustomerMasterViewModel(itemQBCustomer);
 
@@ -75,14 +74,14 @@ namespace RT_QBOnlineLink
                         }
                     }
 
-                    GlobalPM.Instance.PersistenceManager.RemoveEntities(lsQbCustomers);
+                    GlobalPM.Instance.PersistenceManager.RemoveEntities(qbCustomerEntities);
                 }
 
                 using (CustomerService customerService = new CustomerService())
                 {
-                    IRdbQuery RdbQryQBCust = new RdbQuery(typeof(Customer));
+                    IRdbQuery rdbQryCustomer = new RdbQuery(typeof(Customer));
 
-                    lsCustomers = customerService.ToEntityList(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, RdbQryQBCust, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                    lsCustomers = customerService.ToEntityList(GlobalPM.Instance.PersistenceManager, LoggingService.Instance, rdbQryCustomer, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
 
                 }
 
@@ -149,7 +148,7 @@ namespace RT_QBOnlineLink
                     int updateCount = 0;
                     int skippedCount = 0;
 
-                    foreach (var queryData in retTimeEvents)
+                    foreach (var queryData in unpaidInvoices)
                     {
                         int quickbookId = 0;
 
@@ -196,7 +195,7 @@ namespace RT_QBOnlineLink
 
                             qbUnPaidInvoice.RtProcessed = false;
 
-                            listSaveTimeSheets.Add(qbUnPaidInvoice);
+                            entitiesToSave.Add(qbUnPaidInvoice);
                         }
                         else
                         {
@@ -235,7 +234,7 @@ namespace RT_QBOnlineLink
 
                                 qbUnPaidInvoice.Memo = queryData.Memo;
 
-                                listSaveTimeSheets.Add(qbUnPaidInvoice);
+                                entitiesToSave.Add(qbUnPaidInvoice);
                             }
                             else
                             {
@@ -247,9 +246,9 @@ namespace RT_QBOnlineLink
                         if ((QBCredential.LastUnpaidInvoiceTime ?? DateTime.MinValue) < queryData.MetaData.LastUpdatedTime)
                         {
                             QBCredential.LastUnpaidInvoiceTime = queryData.MetaData.LastUpdatedTime;
-                            if (!listSaveTimeSheets.Contains(QBCredential))
+                            if (!entitiesToSave.Contains(QBCredential))
                             {
-                                listSaveTimeSheets.Add(QBCredential);
+                                entitiesToSave.Add(QBCredential);
                             }
                         }
 
@@ -265,9 +264,9 @@ namespace RT_QBOnlineLink
                             if (existingSyncId != null)
                             {
                                 qbUnPaidInvoice.RtProcessed = true;
-                                if (!listSaveTimeSheets.Contains(qbUnPaidInvoice))
+                                if (!entitiesToSave.Contains(qbUnPaidInvoice))
                                 {
-                                    listSaveTimeSheets.Add(qbUnPaidInvoice);
+                                    entitiesToSave.Add(qbUnPaidInvoice);
                                 }
 
                                 continue;
@@ -290,7 +289,7 @@ namespace RT_QBOnlineLink
                                         if (customer != null
                                             && !customer.IsNullEntity)
                                         {
-                                            var finChargeAmt = qbUnPaidInvoice.TotalAmt ?? (decimal)0.00;
+                                            var finChargeAmt = qbUnPaidInvoice.TotalAmt ?? 0M;
                                             ArAuditParams arAuditParams = new ArAuditParams(GlobalPM.Instance.PersistenceManager, customer, LoggingService.Instance);
                                             arAuditParams.ChargeAmount = finChargeAmt;
                                             arAuditParams.PaymentAmount = 0.00M;
@@ -303,21 +302,21 @@ namespace RT_QBOnlineLink
 
                                             customer.ARBalance = arAudit.ResultingBalance;
 
-                                            if (!listSaveTimeSheets.Contains(arAudit))
+                                            if (!entitiesToSave.Contains(arAudit))
                                             {
-                                                listSaveTimeSheets.Add(arAudit);
+                                                entitiesToSave.Add(arAudit);
                                             }
 
-                                            if (!listSaveTimeSheets.Contains(customer))
+                                            if (!entitiesToSave.Contains(customer))
                                             {
-                                                listSaveTimeSheets.Add(customer);
+                                                entitiesToSave.Add(customer);
                                             }
 
                                             qbUnPaidInvoice.RtProcessed = true;
 
-                                            if (!listSaveTimeSheets.Contains(qbUnPaidInvoice))
+                                            if (!entitiesToSave.Contains(qbUnPaidInvoice))
                                             {
-                                                listSaveTimeSheets.Add(qbUnPaidInvoice);
+                                                entitiesToSave.Add(qbUnPaidInvoice);
                                             }
                                         }
                                     }
@@ -325,25 +324,25 @@ namespace RT_QBOnlineLink
                                 else
                                 {
                                     qbUnPaidInvoice.RtProcessed = true;
-                                    if (!listSaveTimeSheets.Contains(qbUnPaidInvoice))
+                                    if (!entitiesToSave.Contains(qbUnPaidInvoice))
                                     {
-                                        listSaveTimeSheets.Add(qbUnPaidInvoice);
+                                        entitiesToSave.Add(qbUnPaidInvoice);
                                     }
                                 }
                             }
                         }
                     }
 
-                    string message = $"Unpaid Invoices Pulled From QB: {retTimeEvents.Count}" +
+                    string message = $"Unpaid Invoices Pulled From QB: {unpaidInvoices.Count}" +
                         $"{Environment.NewLine}Count New: {insertCount}" +
                         $"{Environment.NewLine}Count Updated: {updateCount}" +
                         $"{Environment.NewLine}Count Unchanged: {skippedCount}";
 
                     LoggingService.Instance.LogTrace("SyncUnpaidInvoice", message, GlobalPM.Instance.LoggingLevel);
 
-                    if (listSaveTimeSheets.Count > 0)
+                    if (entitiesToSave.Count > 0)
                     {
-                        GlobalPM.Instance.PersistenceManager.SaveChanges(listSaveTimeSheets);
+                        GlobalPM.Instance.PersistenceManager.SaveChanges(entitiesToSave);
                     }
                 }
 
@@ -352,10 +351,10 @@ namespace RT_QBOnlineLink
             catch (Exception ex)
             {
                 LoggingService.Instance.LogException(ex, GlobalPM.Instance.ExCoreInfo);
-                tssmsg = $"{Environment.NewLine}GetUnpaidInvoices Exception: {ex.Message}";
+                logMessage = $"{Environment.NewLine}GetUnpaidInvoices Exception: {ex.Message}";
             }
 
-            LoggingService.Instance.LogTrace("SyncUnpaidInvoice", tssmsg, GlobalPM.Instance.LoggingLevel);
+            LoggingService.Instance.LogTrace("SyncUnpaidInvoice", logMessage, GlobalPM.Instance.LoggingLevel);
         }
 
     }
