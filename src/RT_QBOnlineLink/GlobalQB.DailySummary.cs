@@ -13,6 +13,7 @@
     using RT2_5.Models;
     using RT2_5.Models.RpcClasses;
     using RT2_5.Models.Unmapped.QbXml;
+    using RT_QBOnlineLink.Constants;
 
     #endregion
 
@@ -23,8 +24,8 @@ namespace RT_QBOnlineLink
         public void StartDailySummarySync()
         {
             var response = string.Empty;
-            var companyCode = RT_QBOnlineLink.GlobalPM.Instance.CompanyCode;
-            var companyName = RT_QBOnlineLink.GlobalPM.Instance.CompanyName;
+            var companyCode = GlobalPM.Instance.CompanyCode;
+            var companyName = GlobalPM.Instance.CompanyName;
             if (QBCredential.SyncFromAppDailySum)
             {
                 try
@@ -56,16 +57,16 @@ namespace RT_QBOnlineLink
                     else
                     {
                         //Sync Invoices
-                        DateTime serverDate = new(2021, 11, 1);
+                        DateTime minDate = new(2021, 11, 1);
                         DateTime lastSyncInvoiceTime =
                             QBCredential.LastSyncInvoiceTime ??
-                            (QBCredential.CreateDate > serverDate ? QBCredential.CreateDate : serverDate);
+                            (QBCredential.CreateDate > minDate ? QBCredential.CreateDate : minDate);
 
                         var endTime = DateTime.Today.AddMilliseconds(-1);
                         var syncInvoices = false;
                         LoggingService.Instance.LogTrace("SyncDailySummary",
                             $"QB LastSyncInvoiceTime: {lastSyncInvoiceTime:G}",
-                            RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                            GlobalPM.Instance.LoggingLevel);
 
                         if (lastSyncInvoiceTime <= endTime &&
                             DateTime.Now.Hour >= 5 &&
@@ -79,7 +80,7 @@ namespace RT_QBOnlineLink
                             response = $"{Environment.NewLine}Beginning Sync of Invoices";
                             LoggingService.Instance.LogTrace("SyncDailySummary",
                                 "Beginning Sync Of Invoices For Company: " + companyName,
-                                RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                                GlobalPM.Instance.LoggingLevel);
 
                             var credential = QBCredentialVM;
                             List<viewQuickBooksStoreDailySummaryViewModel> viewModels = new();
@@ -92,15 +93,15 @@ namespace RT_QBOnlineLink
                                 };
                                 var dbResults =
                                     service.SearchBy(
-                                        RT_QBOnlineLink.GlobalPM.Instance.PersistenceManager,
+                                        GlobalPM.Instance.PersistenceManager,
                                         rpcDto,
                                         LoggingService.Instance,
-                                        RT_QBOnlineLink.GlobalPM.Instance.GetQueryStrategy(),
-                                        RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                                        GlobalPM.Instance.GetQueryStrategy(),
+                                        GlobalPM.Instance.LoggingLevel);
 
                                 LoggingService.Instance.LogTrace("SyncDailySummary",
                                     $"Sales Summary Records Retrieved: {dbResults.Count}",
-                                    RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                                    GlobalPM.Instance.LoggingLevel);
 
                                 foreach (var dbMod in dbResults)
                                 {
@@ -120,11 +121,11 @@ namespace RT_QBOnlineLink
 
                                 var dbResults =
                                     service.SearchBy(
-                                        RT_QBOnlineLink.GlobalPM.Instance.PersistenceManager,
+                                        GlobalPM.Instance.PersistenceManager,
                                         dto,
                                         LoggingService.Instance,
-                                        RT_QBOnlineLink.GlobalPM.Instance.GetQueryStrategy(),
-                                        RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                                        GlobalPM.Instance.GetQueryStrategy(),
+                                        GlobalPM.Instance.LoggingLevel);
 
                                 var summariesByStoreAndDate = from tender in dbResults
                                     where tender.TenderTimeStamp.HasValue
@@ -134,7 +135,7 @@ namespace RT_QBOnlineLink
 
                                 LoggingService.Instance.LogTrace("SyncDailySummary",
                                     $"Tenders Summary Records Retrieved: {dbResults.Count}",
-                                    RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                                    GlobalPM.Instance.LoggingLevel);
 
                                 foreach (var tenderGroup in summariesByStoreAndDate)
                                 {
@@ -243,7 +244,7 @@ namespace RT_QBOnlineLink
 
                                     LoggingService.Instance.LogTrace("SyncDailySummary",
                                         $"Store: {storeName}, Day: {tenderDate} Tenders Collected: {tenderCollected:C}, Tender Breakdown Count: {tenderBreakdown.Count}",
-                                        RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                                        GlobalPM.Instance.LoggingLevel);
                                 }
                             }
 
@@ -262,7 +263,7 @@ namespace RT_QBOnlineLink
 
                                 LoggingService.Instance.LogTrace("SyncDailySummary",
                                     $"Processing {recordCount} Journal Entries",
-                                    RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                                    GlobalPM.Instance.LoggingLevel);
                                 foreach (var model in viewModels)
                                 {
                                     response += SyncDailySummary(model);
@@ -271,14 +272,14 @@ namespace RT_QBOnlineLink
                                 if (QBCredential.RowState == DataRowState.Modified)
                                 {
                                     EntityList<Entity> toBeSaved = new() { QBCredential };
-                                    RT_QBOnlineLink.GlobalPM.Instance.PersistenceManager.SaveChanges(toBeSaved);
+                                    GlobalPM.Instance.PersistenceManager.SaveChanges(toBeSaved);
                                 }
 
 
                                 response += Environment.NewLine + "QB Invoice Sync Complete";
                                 LoggingService.Instance.LogTrace("SyncDailySummary",
                                     "QB Invoice Sync Complete",
-                                    RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                                    GlobalPM.Instance.LoggingLevel);
                             }
                         }
                     }
@@ -286,20 +287,20 @@ namespace RT_QBOnlineLink
                 catch (Exception e)
                 {
                     LoggingService.Instance.LogException(e,
-                        RT_QBOnlineLink.GlobalPM.Instance.ExCoreInfo);
+                        GlobalPM.Instance.ExCoreInfo);
                     var logError = new QBErrorInfo($"Exception: {e.Message}")
                     {
                         CompanyCode = companyCode,
-                        PkId = "StoreSummary", Operation = "StoreSummary", Date = DateTime.Now, StoreName = "StoreSummary",
+                        PkId = "StoreSummary", Operation = QboOperationConstants.StoreSummary, Date = DateTime.Now, StoreName = "StoreSummary",
                         DocNumber = "StoreSummary"
                     };
-                    QB_SyncRPC.AddErrorLog_RPC(RT_QBOnlineLink.GlobalPM.Instance.PersistenceManager, logError);
+                    QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, logError);
                 }
             }
 
             LoggingService.Instance.LogTrace("SyncDailySummary",
                 response,
-                RT_QBOnlineLink.GlobalPM.Instance.LoggingLevel);
+                GlobalPM.Instance.LoggingLevel);
         }
     }
 }

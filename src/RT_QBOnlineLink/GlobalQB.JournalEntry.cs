@@ -46,9 +46,9 @@ namespace RT_QBOnlineLink
                     if (item != null && item.Any()) { UpdateLastSyncInvoiceTime(dr.EndDate); goto endADD; }
                 }
 
-                string ck = EntityServices.Utilities.StringTools.RemoveSpecialCharacters(String.Format("StoreSum_{0}", dr.PkId), "REFNUMBER");
+                string docNumber = EntityServices.Utilities.StringTools.RemoveSpecialCharacters(String.Format("StoreSum_{0}", dr.PkId), "REFNUMBER");
                 XmlNode journel;
-                if (_journals.TryGetValue(ck, out journel))
+                if (_journals.TryGetValue(docNumber, out journel))
                 {
                     TxnID = journel["Id"] != null ? journel["Id"].InnerXml : string.Empty;
                     SyncToken = journel["SyncToken"] != null ? journel["SyncToken"].InnerXml : string.Empty;
@@ -61,7 +61,7 @@ namespace RT_QBOnlineLink
 
                 retData.Clear(); ItemInfo.Clear();
                 if (dr.EndDate.HasValue) { retData.Add("TxnDate", EntityServices.Utilities.StringTools.ConvertDate_QBFormat(dr.EndDate.ToString())); }
-                retData.Add("DocNumber", ck);
+                retData.Add("DocNumber", docNumber);
                 retData.Add("Memo", EntityServices.Utilities.StringTools.RemoveSpecialCharacters(dr.StoreName.ToString(), "Memo"));
 
                 var result = AccountInfoJournal(dr, ref ItemInfo);
@@ -187,31 +187,31 @@ namespace RT_QBOnlineLink
 
                     if (creditTotal == debitTotal)
                     {
-                        var secondaryCredit = dr.TendersBreakdown.Where(w => !string.IsNullOrWhiteSpace(w.CreditAccountId)).ToList();
-                        foreach (var ten in secondaryCredit)
+                        var creditTenders = dr.TendersBreakdown.Where(w => !string.IsNullOrWhiteSpace(w.CreditAccountId)).ToList();
+                        foreach (var ten in creditTenders)
                         {
                             decimal allotmentAmt = Math.Abs(ten.Amount);
                             if (allotmentAmt > 0M)
                             {
                                 string StartDC = ten.Amount < 0 ? Debit : Credit;
-                                var allotSecNum = ten.TenderType + " " + dr.StoreName;
+                                var description = ten.TenderType + " " + dr.StoreName;
 
-                                if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + ten.CreditAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
-                                else ItemInfos.Append("^" + StartDC + "=" + ten.CreditAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                                if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + ten.CreditAccountId + "=" + description + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                                else ItemInfos.Append("^" + StartDC + "=" + ten.CreditAccountId + "=" + description + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                             }
                         }
 
-                        var debitCredit = dr.TendersBreakdown.Where(w => !string.IsNullOrWhiteSpace(w.DebitAccountId)).ToList();
-                        foreach (var ten in debitCredit)
+                        var debitTenders = dr.TendersBreakdown.Where(w => !string.IsNullOrWhiteSpace(w.DebitAccountId)).ToList();
+                        foreach (var ten in debitTenders)
                         {
                             decimal allotmentAmt = Math.Abs(ten.Amount);
                             if (allotmentAmt > 0M)
                             {
                                 string StartDC = ten.Amount > 0M ? Debit : Credit;
-                                var allotSecNum = ten.TenderType + " " + dr.StoreName;
+                                var description = ten.TenderType + " " + dr.StoreName;
 
-                                if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + ten.DebitAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
-                                else ItemInfos.Append("^" + StartDC + "=" + ten.DebitAccountId + "=" + allotSecNum + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                                if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + ten.DebitAccountId + "=" + description + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                                else ItemInfos.Append("^" + StartDC + "=" + ten.DebitAccountId + "=" + description + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                             }
                         }
                     }

@@ -53,13 +53,13 @@ namespace RT_QBOnlineLink
 
         public void LoadQBOConfig()
         {
-            using (QBCredentialService tblService2 = new QBCredentialService())
+            using (QBCredentialService service = new QBCredentialService())
             {
-                QbCredentialSearchDTO QBCSearch = new QbCredentialSearchDTO(0L);
-                EntityList<QBCredential> QBCredentialS = tblService2.SearchBy(GlobalPM.Instance.PersistenceManager, QBCSearch, EntityServices.Services.LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
-                if (QBCredentialS != null && QBCredentialS.Count > 0)
+                QbCredentialSearchDTO search = new QbCredentialSearchDTO(0L);
+                EntityList<QBCredential> credentials = service.SearchBy(GlobalPM.Instance.PersistenceManager, search, EntityServices.Services.LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                if (credentials != null && credentials.Count > 0)
                 {
-                    QBCredential = QBCredentialS.FirstOrDefault();
+                    QBCredential = credentials.FirstOrDefault();
                 }
             }
 
@@ -90,21 +90,21 @@ namespace RT_QBOnlineLink
             try
             {
                 string accessToken = "";
-                string encoded1 = string.Format("{0}:{1}", QBCredential.ClientId, QBCredential.ClientSecretKey);
-                string base64 = Convert.ToBase64String(Encoding.ASCII.GetBytes(encoded1));
-                string encoded = string.Format("{0} {1}", "Basic", base64);
+                string clientCredentials = string.Format("{0}:{1}", QBCredential.ClientId, QBCredential.ClientSecretKey);
+                string base64 = Convert.ToBase64String(Encoding.ASCII.GetBytes(clientCredentials));
+                string authorization = string.Format("{0} {1}", "Basic", base64);
 
                 string content = string.Format("grant_type=refresh_token&refresh_token={0}", QBCredential.RefreshToken);
                 var request = (HttpWebRequest)WebRequest.Create(Properties.Settings.Default.QboTokenUrl);
                 request.Method = "POST";
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.Accept = "application/json";
-                request.Headers[HttpRequestHeader.Authorization] = encoded;
-                byte[] _byteVersion = Encoding.ASCII.GetBytes(content);
-                request.ContentLength = _byteVersion.Length;
+                request.Headers[HttpRequestHeader.Authorization] = authorization;
+                byte[] contentBytes = Encoding.ASCII.GetBytes(content);
+                request.ContentLength = contentBytes.Length;
                 using (Stream stream = request.GetRequestStream())
                 {
-                    stream.Write(_byteVersion, 0, _byteVersion.Length);
+                    stream.Write(contentBytes, 0, contentBytes.Length);
                 }
                 try
                 {
@@ -150,21 +150,21 @@ namespace RT_QBOnlineLink
                 {
                     if (ex.Status == WebExceptionStatus.ProtocolError)
                     {
-                        HttpWebResponse errorHWR = ex.Response as HttpWebResponse;
-                        if (errorHWR != null)
+                        HttpWebResponse errorResponse = ex.Response as HttpWebResponse;
+                        if (errorResponse != null)
                         {
-                            var message = errorHWR.GetResponseHeader("WWW-Authenticate");
+                            var message = errorResponse.GetResponseHeader("WWW-Authenticate");
                             if (message != null && message != "")
                             {
-                                var EX = new Exception(message);
-                                LoggingService.Instance.LogException(EX, GlobalPM.Instance.ExCoreInfo, false);
+                                var authenticateError = new Exception(message);
+                                LoggingService.Instance.LogException(authenticateError, GlobalPM.Instance.ExCoreInfo, false);
                             }
-                            using (StreamReader reader = new StreamReader(errorHWR.GetResponseStream()))
+                            using (StreamReader reader = new StreamReader(errorResponse.GetResponseStream()))
                             {
-                                var readMe = reader.ReadToEnd();
-                                if (readMe != null && readMe != "")
+                                var errorBody = reader.ReadToEnd();
+                                if (errorBody != null && errorBody != "")
                                 {
-                                    retStatus = retStatus + Environment.NewLine + readMe;
+                                    retStatus = retStatus + Environment.NewLine + errorBody;
                                 }
 
                             }
@@ -208,10 +208,10 @@ namespace RT_QBOnlineLink
 
                 var QB_AccountMasterViewModels = new List<QB_AccountMasterViewModel>();
                 EntityList<QB_AccountMaster> dbModels = new EntityList<QB_AccountMaster>();
-                using (QB_AccountMasterService TblService2 = new QB_AccountMasterService())
+                using (QB_AccountMasterService service = new QB_AccountMasterService())
                 {
                     QB_AccountMasterSearchDTO SearchDto = new QB_AccountMasterSearchDTO(QBCredential.CompanyCode);
-                    dbModels = TblService2.SearchBy(GlobalPM.Instance.PersistenceManager, SearchDto, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                    dbModels = service.SearchBy(GlobalPM.Instance.PersistenceManager, SearchDto, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
                     foreach (QB_AccountMaster dm in dbModels)
                     {
                         QB_AccountMasterViewModels.Add(new QB_AccountMasterViewModel(dm));
@@ -273,10 +273,10 @@ namespace RT_QBOnlineLink
                 var qbi = new QBCls.Models.Item();
 
                 var QB_ItemMasterViewModels = new List<QB_ItemMasterViewModel>();
-                using (QB_ItemMasterService TblService2 = new QB_ItemMasterService())
+                using (QB_ItemMasterService service = new QB_ItemMasterService())
                 {
                     QB_ItemMasterSearchDTO SearchDto = new QB_ItemMasterSearchDTO(QBCredential.CompanyCode);
-                    var dbModels = TblService2.SearchBy(GlobalPM.Instance.PersistenceManager, SearchDto, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                    var dbModels = service.SearchBy(GlobalPM.Instance.PersistenceManager, SearchDto, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
                     foreach (QB_ItemMaster dm in dbModels)
                     {
                         QB_ItemMasterViewModels.Add(new QB_ItemMasterViewModel(dm));
@@ -326,10 +326,10 @@ namespace RT_QBOnlineLink
                 var qbi = new QBCls.Models.TaxCode();
 
                 var QB_TaxCodeViewModels = new List<QB_TaxCodeViewModel>();
-                using (QB_TaxCodeService TblService2 = new QB_TaxCodeService())
+                using (QB_TaxCodeService service = new QB_TaxCodeService())
                 {
                     QB_TaxCodeSearchDTO SearchDto = new QB_TaxCodeSearchDTO(QBCredential.CompanyCode);
-                    var dbModels = TblService2.SearchBy(GlobalPM.Instance.PersistenceManager, SearchDto, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                    var dbModels = service.SearchBy(GlobalPM.Instance.PersistenceManager, SearchDto, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
                     foreach (QB_TaxCode dm in dbModels)
                     {
                         QB_TaxCodeViewModels.Add(new QB_TaxCodeViewModel(dm));
