@@ -114,13 +114,13 @@ namespace RT_QBOnlineLink
 
         public string CheckIsConnected()
         {
-            string mech = $@"Checking PM Connection";
+            string message = $@"Checking PM Connection";
             if (!Instance.ConnectedToPM())
             {
-                mech += Environment.NewLine + @"Server not connected.";
+                message += Environment.NewLine + @"Server not connected.";
                 try
                 {
-                    mech += Environment.NewLine + @"Attempting to reconnect.";
+                    message += Environment.NewLine + @"Attempting to reconnect.";
                     Instance.PersistenceManager.Connect();
                 }
                 catch (Exception e)
@@ -130,7 +130,7 @@ namespace RT_QBOnlineLink
                 }
             }
 
-            return mech;
+            return message;
         }
 
         public bool AllowWOM { get; internal set; }
@@ -711,29 +711,26 @@ namespace RT_QBOnlineLink
 
         private string GetProductVersion()
         {
-            string alpha_beta = string.Empty;
+            string productVersion = string.Empty;
             if (ApplicationDeployment.IsNetworkDeployed)
             {
                 var deployment = ApplicationDeployment.CurrentDeployment;
-                alpha_beta = deployment.CurrentVersion.ToString();
+                productVersion = deployment.CurrentVersion.ToString();
                 string mageFilePath = deployment.UpdateLocation.OriginalString;
                 if (mageFilePath.Contains("-ALPHA"))
-                    alpha_beta += " ALPHA";
+                    productVersion += " ALPHA";
                 if (mageFilePath.Contains("-BETA"))
-                    alpha_beta += " BETA";
+                    productVersion += " BETA";
             }
             else
             {
                 System.Reflection.Assembly CurAssembly = System.Reflection.Assembly.GetExecutingAssembly();
                 System.Diagnostics.FileVersionInfo fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo(CurAssembly.Location);
-                alpha_beta = fvi.ProductVersion;
+                productVersion = fvi.ProductVersion;
             }
 
-            return alpha_beta;
+            return productVersion;
         }
-
-        private static System.Guid _inventoryGuid = System.Guid.NewGuid();
-        
 
         private bool IsConnectionException(Exception ex)
         {

@@ -67,10 +67,10 @@ namespace RT_QBOnlineLink
 
 
             // ensure log directory exists in the program data directory on start up
-            string logDirappPath = "C:\\ProgramData\\DaldaRix\\RT_QBOnlineLink\\Logs";
+            string programDataLogDir = "C:\\ProgramData\\DaldaRix\\RT_QBOnlineLink\\Logs";
 
-            if (!Directory.Exists(logDirappPath))
-                Directory.CreateDirectory(logDirappPath);
+            if (!Directory.Exists(programDataLogDir))
+                Directory.CreateDirectory(programDataLogDir);
 
             try
             {

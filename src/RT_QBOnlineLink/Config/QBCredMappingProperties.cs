@@ -11,10 +11,8 @@ namespace RT_QBOnlineLink.Config
     {
         public QBCredMappingProperties(QBCredential qbCredential)
         {
-            var accCatList = MapAccountService.GetTypeList();
             var itemCatList = MapItemService.GetTypeList();
             var taxCatList = MapTaxCodeService.GetTypeList();
-            var vendCatList = MapVendorService.GetTypeList();
             
             QbSalesItemId = itemCatList.FirstOrDefault(f => f.Id == qbCredential.ItemId);
             QbReceiveItemId = itemCatList.FirstOrDefault(f => f.Id == qbCredential.ReceivingItemId);

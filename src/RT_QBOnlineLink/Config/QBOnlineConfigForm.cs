@@ -99,10 +99,10 @@ public partial class QBOnlineConfigForm : XtraForm {
 
   private void btnAuthenticateQb_Click(object sender, EventArgs e) {
     string browserpath = string.Empty;
-    var tempId = this._qBCredConfigProperties.AuthBrowser?.Id;
+    var browserId = this._qBCredConfigProperties.AuthBrowser?.Id;
     
-    if (tempId != null) {
-      var authBrowserEnum = (AuthBrowserEnum)Enum.ToObject(typeof(AuthBrowserEnum), tempId);
+    if (browserId != null) {
+      var authBrowserEnum = (AuthBrowserEnum)Enum.ToObject(typeof(AuthBrowserEnum), browserId);
       switch (authBrowserEnum) {
         case AuthBrowserEnum.Chrome:
           browserpath = "chrome.exe";
