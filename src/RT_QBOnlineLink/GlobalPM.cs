@@ -759,9 +759,8 @@ namespace RT_QBOnlineLink
                     }
 
                     var result = Instance.PersistenceManager?.CheckDataSourceKey("default");
-                    var resultBool = result == DataSourceKeyStatus.Normal;
 
-                    return resultBool;
+                    return result == DataSourceKeyStatus.Normal;
                 }
             }
             catch (Exception e)

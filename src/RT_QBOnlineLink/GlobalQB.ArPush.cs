@@ -54,11 +54,11 @@ namespace RT_QBOnlineLink
                         //retrieve invoices & credits
                         using (viewQuickBooksCustomerArService vs = new viewQuickBooksCustomerArService())
                         {
-                            viewQuickBooksCustomerArSearchDTO dtoSearch1 = new EntityServices.DTO.viewQuickBooksCustomerArSearchDTO(0);
-                            dtoSearch1.DateRangeStart = dateStart;
-                            dtoSearch1.DateRangeEnd = dateEnd;
+                            viewQuickBooksCustomerArSearchDTO dtoSearch = new EntityServices.DTO.viewQuickBooksCustomerArSearchDTO(0);
+                            dtoSearch.DateRangeStart = dateStart;
+                            dtoSearch.DateRangeEnd = dateEnd;
 
-                            EntityList<viewQuickBooksCustomerAr> lst = vs.SearchBy(GlobalPM.Instance.PersistenceManager, dtoSearch1, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                            EntityList<viewQuickBooksCustomerAr> lst = vs.SearchBy(GlobalPM.Instance.PersistenceManager, dtoSearch, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
                             foreach (viewQuickBooksCustomerAr d in lst)
                             {
                                 customerAr.Add(new viewQuickBooksCustomerArViewModel(d));
@@ -70,11 +70,11 @@ namespace RT_QBOnlineLink
                         //retrieve sales order invoices and credits
                         using (viewQuickBooksCustomerArSalesOrderService vs = new viewQuickBooksCustomerArSalesOrderService())
                         {
-                            viewQuickBooksCustomerArSearchDTO dtoSearch2 = new EntityServices.DTO.viewQuickBooksCustomerArSearchDTO(0);
-                            dtoSearch2.DateRangeStart = dateStart;
-                            dtoSearch2.DateRangeEnd = dateEnd;
+                            viewQuickBooksCustomerArSearchDTO dtoSearch = new EntityServices.DTO.viewQuickBooksCustomerArSearchDTO(0);
+                            dtoSearch.DateRangeStart = dateStart;
+                            dtoSearch.DateRangeEnd = dateEnd;
 
-                            EntityList<viewQuickBooksCustomerArSalesOrder> lst = vs.SearchBy(GlobalPM.Instance.PersistenceManager, dtoSearch2, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                            EntityList<viewQuickBooksCustomerArSalesOrder> lst = vs.SearchBy(GlobalPM.Instance.PersistenceManager, dtoSearch, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
                             foreach (viewQuickBooksCustomerArSalesOrder d in lst)
                             {
                                 customerAr.Add(new viewQuickBooksCustomerArViewModel(d));
@@ -86,11 +86,11 @@ namespace RT_QBOnlineLink
                         //retrieve payment void
                         using (viewQuickBooksCustomerArVoidsService vs = new viewQuickBooksCustomerArVoidsService())
                         {
-                            viewQuickBooksCustomerArVoidsSearchDTO dtoSearch3 = new EntityServices.DTO.viewQuickBooksCustomerArVoidsSearchDTO(0);
-                            dtoSearch3.DateRangeStart = dateStart.AddDays(-7);
-                            dtoSearch3.DateRangeEnd = dateEnd;
+                            viewQuickBooksCustomerArVoidsSearchDTO dtoSearch = new EntityServices.DTO.viewQuickBooksCustomerArVoidsSearchDTO(0);
+                            dtoSearch.DateRangeStart = dateStart.AddDays(-7);
+                            dtoSearch.DateRangeEnd = dateEnd;
 
-                            EntityList<viewQuickBooksCustomerArVoids> lst = vs.SearchBy(GlobalPM.Instance.PersistenceManager, dtoSearch3, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
+                            EntityList<viewQuickBooksCustomerArVoids> lst = vs.SearchBy(GlobalPM.Instance.PersistenceManager, dtoSearch, LoggingService.Instance, GlobalPM.Instance.GetQueryStrategy(), GlobalPM.Instance.LoggingLevel);
                             foreach (viewQuickBooksCustomerArVoids d in lst)
                             {
                                 customerAr.Add(new viewQuickBooksCustomerArViewModel(d));

@@ -148,11 +148,11 @@ namespace RT_QBOnlineLink
             {
                 retData.Clear();
                 ItemInfo.Clear();
-                QbCheckResult res1 = CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref CustomerID);
-                logString += res1.LogString;
-                if (!res1.IsMatch)
+                QbCheckResult checkVendor = CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref CustomerID);
+                logString += checkVendor.LogString;
+                if (!checkVendor.IsMatch)
                 {
-                    QBErrorInfo errorInfo = new QBErrorInfo("Vendor Error: " + res1.ErrorMsg)
+                    QBErrorInfo errorInfo = new QBErrorInfo("Vendor Error: " + checkVendor.ErrorMsg)
                     {
                         CompanyCode = GlobalPM.Instance.CompanyCode,
                         PkId = dr.Id.ToString(),
@@ -163,16 +163,16 @@ namespace RT_QBOnlineLink
                         VendorName = dr.Vendor
                     };
                     QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, errorInfo);
-                    strLog += $"{Environment.NewLine}Bill Sync - Bill {dr.ReceivingNum} Vendor Error: {res1.ErrorMsg}";
+                    strLog += $"{Environment.NewLine}Bill Sync - Bill {dr.ReceivingNum} Vendor Error: {checkVendor.ErrorMsg}";
                     cVendFail++;
                 }
                 else
                 {
-                    QbCheckResult res2 = ItemBillInfo(dr, ref ItemInfo, QBCredential.ReceivingItemId);
-                    logString += res2.LogString;
-                    if (!res2.IsMatch)
+                    QbCheckResult checkItem = ItemBillInfo(dr, ref ItemInfo, QBCredential.ReceivingItemId);
+                    logString += checkItem.LogString;
+                    if (!checkItem.IsMatch)
                     {
-                        QBErrorInfo errorInfo = new QBErrorInfo("Item Error: " + res2.ErrorMsg)
+                        QBErrorInfo errorInfo = new QBErrorInfo("Item Error: " + checkItem.ErrorMsg)
                         {
                             CompanyCode = GlobalPM.Instance.CompanyCode,
                             PkId = dr.Id.ToString(),
@@ -183,7 +183,7 @@ namespace RT_QBOnlineLink
                             VendorName = dr.Vendor
                         };
                         QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, errorInfo);
-                        strLog += $"{Environment.NewLine}Bill Sync - Bill {dr.ReceivingNum} Item Error: {res2.ErrorMsg}";
+                        strLog += $"{Environment.NewLine}Bill Sync - Bill {dr.ReceivingNum} Item Error: {checkItem.ErrorMsg}";
                         cItemFail++;
                     }
                     else
@@ -264,11 +264,11 @@ namespace RT_QBOnlineLink
             {
                 retData.Clear();
                 ItemInfo.Clear();
-                QbCheckResult res1 = CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref CustomerID);
-                logString += res1.LogString;
-                if (!res1.IsMatch)
+                QbCheckResult checkVendor = CheckVendor(dr.Vendor?.ToUpper()?.Trim() ?? string.Empty, ref CustomerID);
+                logString += checkVendor.LogString;
+                if (!checkVendor.IsMatch)
                 {
-                    QBErrorInfo errorInfo = new QBErrorInfo("Vendor Error: " + res1.ErrorMsg)
+                    QBErrorInfo errorInfo = new QBErrorInfo("Vendor Error: " + checkVendor.ErrorMsg)
                     {
                         CompanyCode = GlobalPM.Instance.CompanyCode,
                         PkId = dr.Id.ToString(),
@@ -282,23 +282,23 @@ namespace RT_QBOnlineLink
                     QB_ErrorLog errDr = QB_ErrorLog.Create(GlobalPM.Instance.PersistenceManager, QBCredential.CompanyCode, LoggingService.Instance, GlobalPM.Instance.LoggingLevel);
                     errDr.PkId = dr.Id.ToString();
                     errDr.Operation = "Bill";
-                    errDr.SetError("Customer Error: " + res1.ErrorMsg);
+                    errDr.SetError("Customer Error: " + checkVendor.ErrorMsg);
                     errDr.Date = DateTime.Now;
                     errDr.StoreName = dr.StoreName;
                     errDr.CustomerName = string.Empty;
                     errDr.VendorName = dr.Vendor;
                     errDr.DocNumber = dr.ReceivingNum;
                     eList.Add(errDr);
-                    LoggingService.Instance.LogTrace("SyncBill", $"BillCredit Sync - Bill {dr.ReceivingNum} Vendor Error: {res1.ErrorMsg}", GlobalPM.Instance.LoggingLevel);
+                    LoggingService.Instance.LogTrace("SyncBill", $"BillCredit Sync - Bill {dr.ReceivingNum} Vendor Error: {checkVendor.ErrorMsg}", GlobalPM.Instance.LoggingLevel);
                     cVendFail++;
                 }
                 else
                 {
-                    QbCheckResult res2 = ItemBillInfo(dr, ref ItemInfo, QBCredential.ReceivingItemId);
-                    logString += res2.LogString;
-                    if (!res2.IsMatch)
+                    QbCheckResult checkItem = ItemBillInfo(dr, ref ItemInfo, QBCredential.ReceivingItemId);
+                    logString += checkItem.LogString;
+                    if (!checkItem.IsMatch)
                     {
-                        QBErrorInfo errorInfo = new QBErrorInfo("Item Error: " + res2.ErrorMsg)
+                        QBErrorInfo errorInfo = new QBErrorInfo("Item Error: " + checkItem.ErrorMsg)
                         {
                             CompanyCode = GlobalPM.Instance.CompanyCode,
                             PkId = dr.Id.ToString(),
@@ -309,7 +309,7 @@ namespace RT_QBOnlineLink
                             VendorName = dr.Vendor
                         };
                         QB_SyncRPC.AddErrorLog_RPC(GlobalPM.Instance.PersistenceManager, errorInfo);
-                        LoggingService.Instance.LogTrace("SyncBill", $"BillCredit Sync - Bill {dr.ReceivingNum} Item Error: {res2.ErrorMsg}", GlobalPM.Instance.LoggingLevel);
+                        LoggingService.Instance.LogTrace("SyncBill", $"BillCredit Sync - Bill {dr.ReceivingNum} Item Error: {checkItem.ErrorMsg}", GlobalPM.Instance.LoggingLevel);
                         cItemFail++;
                     }
                     else

@@ -96,10 +96,7 @@ namespace RT_QBOnlineLink
             endADD:
                 if (entitiesToSave.Count > 0)
                 {
-                    var saveResult = GlobalPM.Instance.PersistenceManager.SaveChanges(entitiesToSave);
-                    if (saveResult != null && saveResult.Ok)
-                    {
-                    }
+                    GlobalPM.Instance.PersistenceManager.SaveChanges(entitiesToSave);
                 }
             }
             catch (Exception ex)
@@ -175,10 +172,9 @@ namespace RT_QBOnlineLink
                     string StartDC = dr.TendersCollected < 0M ? Credit : Debit;
                     if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC + "=" + QBCredential.TendersAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                     else ItemInfos.Append("^" + StartDC + "=" + QBCredential.TendersAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
-                    decimal allotmentAmt1 = Math.Abs(dr.TendersCollected);
-                    string StartDC1 = dr.TendersCollected < 0M ? Debit : Credit;
-                    if (ItemInfos.ToString() == "") ItemInfos.Append(StartDC1 + "=" + QBCredential.TenderCounterAccountId + "=" + dr.StoreName + "=" + allotmentAmt1.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
-                    else ItemInfos.Append("^" + StartDC1 + "=" + QBCredential.TenderCounterAccountId + "=" + dr.StoreName + "=" + allotmentAmt1.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                    string CounterStartDC = dr.TendersCollected < 0M ? Debit : Credit;
+                    if (ItemInfos.ToString() == "") ItemInfos.Append(CounterStartDC + "=" + QBCredential.TenderCounterAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
+                    else ItemInfos.Append("^" + CounterStartDC + "=" + QBCredential.TenderCounterAccountId + "=" + dr.StoreName + "=" + allotmentAmt.ToString("N2", CultureInfo.InvariantCulture).Replace(",", "").Replace("-", ""));
                 }
                 else if (!string.IsNullOrWhiteSpace(QBCredential.CashCreditAccountId) && !string.IsNullOrWhiteSpace(QBCredential.CashDebitAccountId))// tender totals
                 {
