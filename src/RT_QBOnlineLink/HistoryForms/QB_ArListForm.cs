@@ -26,14 +26,7 @@ namespace RT_QBOnlineLink.HistoryForms
         private string _loggingLevel = "TRACE";
         private string _result = null;
 
-        private NameValueCollection retData = new NameValueCollection();
-        private NameValueCollection custData = new NameValueCollection();
-        private StringBuilder ItemInfo = new StringBuilder();
-
         private int _count_alreadySynced = 0;
-        private int _count_CustomerError = 0;
-        private int _count_ItemError = 0;
-        private int _count_Exception = 0;
         private int _count_SyncError = 0;
         private int _count_success = 0;
 
