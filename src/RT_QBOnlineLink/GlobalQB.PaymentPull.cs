@@ -258,7 +258,7 @@ namespace RT_QBOnlineLink
                                 if (entity != null && !entity.IsNullEntity && entity.RtProcessed == false &&
                                     entity.CustomerId > 0)
                                 {
-                                    var syncMatch = syncList.FirstOrDefault(es => es.QuickBooksId == entity.QuickBooksId);
+                                    var syncMatch = syncList.FirstOrDefault(es => es.TxnID == entity.QuickBooksId.ToString());
 
                                     if (syncMatch != null)
                                     {
@@ -274,7 +274,7 @@ namespace RT_QBOnlineLink
                                     else
                                     {
                                         var qbCustomerRec = qbCustomerList.FirstOrDefault(t =>
-                                            t.QuickBooksId == entity.CustomerId.ToString());
+                                            t.QuickBookId == entity.CustomerId);
 
                                         var qbMatch = true;
 
@@ -333,7 +333,7 @@ namespace RT_QBOnlineLink
                                                     countAutoCustomerMatch++;
 
                                                     qbCustomerRec = qbCustomerList.FirstOrDefault(t =>
-                                                        t.QuickBooksId == item.CustomerRef.value);
+                                                        t.QuickBookId?.ToString() == item.CustomerRef.value);
 
                                                     if (qbCustomerRec == null)
                                                     {
@@ -348,7 +348,7 @@ namespace RT_QBOnlineLink
 
                                                     qbCustomerRec.RtCustomerCode = matchRtCustomerCode;
 
-                                                    var qbMaster = _qbCustomers.FirstOrDefault(t => t.Id == qbCustomerRec.Id);
+                                                    var qbMaster = _qbCustomers.FirstOrDefault(t => t.CustomerId == qbCustomerRec.Id);
 
                                                     if (qbMaster != null && !qbMaster.IsNullEntity)
                                                     {
@@ -392,7 +392,7 @@ namespace RT_QBOnlineLink
 
                                             qbCustomerRec.RtCustomerCode = matchRtCustomerCodeById;
 
-                                            var qbMasterById = _qbCustomers.FirstOrDefault(t => t.Id == qbCustomerRec.Id);
+                                            var qbMasterById = _qbCustomers.FirstOrDefault(t => t.CustomerId == qbCustomerRec.Id);
 
                                             if (qbMasterById != null && !qbMasterById.IsNullEntity)
                                             {

@@ -40,13 +40,6 @@ namespace EntityServices.ViewModels
         public long? RtCustomerCode { get; set; }
         public string QbTerms { get; set; }
 
-        // The QuickBooks id as text (the same stored value as QuickBookId).
-        public string QuickBooksId
-        {
-            get => QuickBookId?.ToString();
-            set => QuickBookId = int.TryParse(value, out var id) ? id : (int?)null;
-        }
-
         public void UpdateFields(QB_CustomerMaster entity)
         {
             Id = entity.CustomerId;

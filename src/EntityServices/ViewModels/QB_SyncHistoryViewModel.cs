@@ -10,11 +10,5 @@ namespace EntityServices.ViewModels
         }
 
         public string TxnID { get; set; }
-
-        // The QuickBooks transaction id as a number (the same stored value as TxnID).
-        public int? QuickBooksId
-        {
-            get => int.TryParse(TxnID, out var id) ? id : (int?)null;
-        }
     }
 }

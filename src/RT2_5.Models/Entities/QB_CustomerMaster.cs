@@ -41,9 +41,6 @@ namespace RT2_5.Models
         public bool? Active { get; set; }
         public long? RtCustomerCode { get; set; }
 
-        [NotMapped]
-        public long Id => CustomerId;
-
         public static QB_CustomerMaster Create(PersistenceManager pm, long companyCode, int quickBookId,
             ILoggingService logger, string loggingLevel)
         {
